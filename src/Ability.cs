@@ -1,0 +1,1 @@
+public class Ability { public enum AbilityType { None } public Ability(bool used, AbilityType type) { } }
