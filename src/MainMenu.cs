@@ -597,6 +597,7 @@ public class MainMenu : MonoBehaviour
 
     public void OnOpenPrivateGameWindow()
     {
+        passwordWindow.SetActive(true);
     }
 
     public void OnJoinPrivateGame()
