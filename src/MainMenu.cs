@@ -554,8 +554,8 @@ public class MainMenu : MonoBehaviour
     // Join a random Quick Match
     public void OnQuickMatchClick()
     {
-		NetworkManager.JoinRandomRoom();
         LoadTransition("Searching for available games...");
+		NetworkManager.JoinRandomRoom();
 	}
 
     public void OnStartGameClick()
