@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Starts the game as the example does, in a fresh working folder (the data file and the prefs live there).
+/// </summary>
+static class TestGame {
+	public static string Folder;
+
+	public static void Start(string folder = null) {
+		Folder = folder ?? Path.Combine(Path.GetTempPath(), "heist-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Folder);
+		Directory.SetCurrentDirectory(Folder);
+		Restart();
+	}
+
+	/// <summary>A new start in the same folder: everything goes but the files.</summary>
+	public static void Restart() {
+		Host.Reset();
+		Prefabs.RegisterAll();
+		MenuScene.RegisterPrefabs();
+		Host.BuildScene = Scenes.Build;
+		SceneManager.LoadScene("menu");
+		Host.Frame();
+	}
+
+	public static T Find<T>() where T : UnityEngine.Object {
+		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
+	}
+
+	public static void Press(KeyCode key, int frames = 1) {
+		Input.SetKey(key, true);
+		Host.Frames(frames);
+		Input.SetKey(key, false);
+		Host.Frame();
+	}
+}
