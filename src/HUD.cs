@@ -371,6 +371,7 @@ public class HUD : MonoBehaviour {
     }
 
     public void ToggleCrosshair(bool toggle) {
+        crosshairImage.enabled = toggle;
     }
 
     public void ToggleScope(bool toggle) {

@@ -1,4 +1,82 @@
 using UnityEngine;
 
+/// <summary>
+/// A money bag. A criminal in range of its trigger takes it with the action key; it then leaves the
+/// level for everyone and its room property (key = uniqueKey) turns true for players joining later.
+/// A dropped bag knows who dropped it, so delivering it scores for them.
+/// </summary>
 public class InteractableObject : MonoBehaviour {
+	[HideInInspector]
+	public Player collisionPlayer;
+	[HideInInspector]
+	public PhotonPlayer ownerPlayer;
+	[HideInInspector]
+	public bool takenByBot;
+	[HideInInspector]
+	public string uniqueKey = string.Empty;
+
+	PhotonView pV;
+	bool inRange;
+
+	void Awake() {
+		pV = GetComponent<PhotonView>();
+	}
+
+	// The drop sends the dropper's view id as instantiation data.
+	void OnPhotonInstantiate(PhotonMessageInfo info) {
+		uniqueKey = "MoneyBag" + pV.viewID;
+		if (NetworkManager.IsMasterClient()) { NetworkManager.UpdateRoomProperties(uniqueKey, false); }
+		if (pV.instantiationData != null && PhotonView.Find((int)pV.instantiationData[0]) != null) {
+			collisionPlayer = PhotonView.Find((int)pV.instantiationData[0]).GetComponent<Player>();
+			ownerPlayer = collisionPlayer.pV.owner;
+		}
+	}
+
+	void OnTriggerStay(Collider col) {
+		if (col.GetComponent<Player>() != null && col.GetComponent<Player>() == GameMaster.myPlayer) {
+			collisionPlayer = GameMaster.myPlayer;
+			inRange = true;
+		}
+	}
+
+	void OnTriggerExit(Collider col) {
+		if (col.GetComponent<Player>() != null && col.GetComponent<Player>() == collisionPlayer) { inRange = false; }
+	}
+
+	// Late, so the same key press cannot also drop the bag through EquipmentControl's Update.
+	void LateUpdate() {
+		if (inRange && collisionPlayer != null && collisionPlayer.receiveInput && collisionPlayer.GetPlayerType() == Player.PlayerType.Criminal
+			&& !collisionPlayer.GetEquipment().IsHoldingMoneyBag() && !collisionPlayer.GetEquipment().IsPerformingAction() && Input.GetKeyDown(GameMaster.actionKey)) {
+			Take(collisionPlayer);
+		}
+	}
+
+	/// <summary>
+	/// The player (or bot) carries the bag from now on.
+	/// </summary>
+	public void Take(Player player) {
+		collisionPlayer = player;
+		player.GetEquipment().RPC_ToggleMoneyBag(true);
+		if (!NetworkManager.isOffline) { NetworkManager.UpdateRoomProperties(uniqueKey, true); }
+		RPC_Remove();
+	}
+
+	[PunRPC]
+	public void Remove() {
+		Destroy(gameObject);
+	}
+
+	void RPC_Remove() {
+		if (NetworkManager.isOffline) { Remove(); }
+		else { NetworkManager.SendRPC("Remove", pV, PhotonTargets.All); }
+	}
+
+	[PunRPC]
+	void SendUniqueKey(string key) {
+		uniqueKey = key;
+	}
+
+	public void RPC_SendUniqueKey(PhotonPlayer target, string key) {
+		NetworkManager.SendRPC("SendUniqueKey", pV, target, key);
+	}
 }
