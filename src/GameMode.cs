@@ -144,7 +144,7 @@ public abstract class GameMode : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Every client: the living player keeps their loadout, then everybody spawns again.
+	/// Every client: the old player, ragdoll and bots go, then everybody spawns again.
 	/// </summary>
 	protected virtual void RestoreLevel() {
 		GameMaster.hud.ToggleDeathScreen(false);
@@ -153,10 +153,6 @@ public abstract class GameMode : MonoBehaviour {
 		spectatorControl.TurnOffAllSpectateCameras();
 
 		if (GameMaster.myPlayer != null) {
-			Gun[] guns = GameMaster.myPlayer.GetInventory().gunInventory;
-			prevWeapon = guns.Length > 0 && guns[0] != null ? guns[0].GetGunName() : string.Empty;
-			prevSecondaryWeapon = guns.Length > 1 && guns[1] != null ? guns[1].GetGunName() : string.Empty;
-			prevGrenade = GameMaster.myPlayer.GetEquipment().GetGrenadeType();
 			NetworkManager.DestroyObject(GameMaster.myPlayer.gameObject);
 		}
 		if (GameMaster.myRagdoll != null) {
@@ -300,9 +296,6 @@ public abstract class GameMode : MonoBehaviour {
 	/// The local player died: the death screen shows, then the spectator cameras.
 	/// </summary>
 	public void OnDeath() {
-		prevWeapon = string.Empty;
-		prevSecondaryWeapon = string.Empty;
-		prevGrenade = string.Empty;
 		if (!NetworkManager.isOffline) {
 			NetworkManager.UpdatePlayerProperties("alive", false);
 		}

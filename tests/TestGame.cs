@@ -27,6 +27,25 @@ static class TestGame {
 		Host.Frame();
 	}
 
+	/// <summary>The offline test level, as F12 in the menu loads it; the player is a criminal.</summary>
+	public static void StartOffline() {
+		Start();
+		Press(KeyCode.F12);
+		Host.Frames(3);
+	}
+
+	/// <summary>An online solo game in "bank": connect, host a room, "Start Solo"; the player is police.</summary>
+	public static void StartSolo() {
+		Start();
+		MainMenu menu = Find<MainMenu>();
+		menu.OnOnlineClick();
+		Host.Frames(3);
+		menu.OnCreateMatchClick();
+		Host.Frames(3);
+		menu.OnJoinGameClick();
+		Host.Frames(5);
+	}
+
 	public static T Find<T>() where T : UnityEngine.Object {
 		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
 	}
