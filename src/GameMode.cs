@@ -89,8 +89,8 @@ public abstract class GameMode : MonoBehaviour {
 			GameMaster.hud.ToggleChatBox(true);
 		}
 		else if (GameMaster.hud.GetChatInput().interactable && Input.GetKeyDown(KeyCode.Return)) {
-			NetworkManager.SubmitNewChatText(GameMaster.hud.GetChatInput());
 			GameMaster.hud.ToggleChatBox(false);
+			NetworkManager.SubmitNewChatText(GameMaster.hud.GetChatInput());
 		}
 
 		if (NetworkManager.isOffline || !NetworkManager.IsMasterClient() || won || newRound || (string)NetworkManager.GetRoomProperty("state") != "game") {

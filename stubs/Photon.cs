@@ -1,5 +1,7 @@
 // Stand-in for Photon PUN classic (game server and its client): a loopback server inside the process, one local client.
+
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,7 +9,7 @@ using ExitGames.Client.Photon;
 public class PunRPC : System.Attribute { }
 public class PhotonView : MonoBehaviour {
 	public int viewID, ownerId;
-	public object[] instantiationData;
+	public object[] instantiationData { get; set; }
 	internal bool instantiated;
 	public static PhotonView Find(int viewID) { return System.Array.Find(FindObjectsOfType<PhotonView>(), v => v.viewID == viewID); }
 	public PhotonPlayer owner { get { return PhotonNetwork.Find(ownerId); } }
@@ -218,12 +220,19 @@ public static class PhotonNetwork {
 		if (target == null ? to == player : target is PhotonTargets.All or PhotonTargets.AllBuffered || target == PhotonTargets.MasterClient && isMasterClient) Execute(view, method, args);
 		else if (target is PhotonTargets.AllViaServer or PhotonTargets.AllBufferedViaServer) Reply(clock.ElapsedMilliseconds, () => Execute(view, method, args));
 	}
+	// The type's methods with the private ones of its bases.
+	static IEnumerable<MethodInfo> Methods(System.Type t) {
+		BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+		IEnumerable<MethodInfo> ms = t.GetMethods(all);
+		for (System.Type b = t.BaseType; b != null; b = b.BaseType) ms = ms.Concat(b.GetMethods(all | BindingFlags.DeclaredOnly).Where(m => m.IsPrivate));
+		return ms;
+	}
 	// Every [PunRPC] method of that name on the view's components whose parameters take the arguments (plus a PhotonMessageInfo).
 	static void Execute(PhotonView view, string method, object[] args) {
 		if (view == null) { Debug.LogWarning("Received RPC \"" + method + "\" for a PhotonView that does not exist!"); return; }
 		int found = 0, calls = 0;
 		foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>())
-			foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)) {
+			foreach (MethodInfo m in Methods(b.GetType())) {
 				if (m.Name != method || !m.IsDefined(typeof(PunRPC), true)) continue;
 				found++;
 				ParameterInfo[] ps = m.GetParameters();

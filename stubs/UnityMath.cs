@@ -176,7 +176,7 @@ namespace UnityEngine {
 	}
 	public struct LayerMask {
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-			"Player", "Gun", "Invisible", "InvisibleArmature", "NoPlayerRaycastCollision" };
+			"Gun", "Invisible", "InvisibleArmature", "Player", "NoPlayerRaycastCollision" };
 		public int value;
 		public static implicit operator int(LayerMask m) => m.value;
 		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
