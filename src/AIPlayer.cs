@@ -30,6 +30,7 @@ public class AIPlayer : Player {
 	void SetBotID(int id) {
 		botID = id;
 		gameObject.name = (playerType == PlayerType.Police ? "CopPlayer" : "CriminalPlayer") + id;
+		username = gameObject.name;
 	}
 
 	void RPC_SetBotID(int id) {
