@@ -106,9 +106,7 @@ public class Options : MonoBehaviour
     //Toggle Color Correction
     public void ToggleCC()
     {
-        // Flips the stored flag instead of reading ccToggle, so the toggle and flag must start in
-        // step, as Start arranges from the same key.
-        GameMaster.colorCorrection = !GameMaster.colorCorrection;
+        GameMaster.colorCorrection = ccToggle.isOn;
         GameMaster.myPlayer.GetFPSCam().gameObject.GetComponent<ColorCorrectionCurves>().enabled = GameMaster.colorCorrection;
         PlayerPrefs.SetInt("cc", Convert.ToInt32(GameMaster.colorCorrection));
     }
