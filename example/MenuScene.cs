@@ -25,6 +25,7 @@ public static class MenuScene {
 		Builder.Ui("Name", p.transform, typeof(Text));
 		serverButton = Builder.Prefab("ServerButton", "ServerButton");
 		serverButton.AddComponent<Button>();
+		serverButton.tag = "Network";
 		foreach (string n in new[] { "ServerName", "Players", "Ping" }) Builder.Ui(n, serverButton.transform, typeof(Text));
 		Builder.Ui("Lock", serverButton.transform, typeof(Image));
 		voice = Builder.Prefab("Voice", "Voice");

@@ -516,7 +516,7 @@ public class MainMenu : MonoBehaviour
     public void ChangeUsername()
     {
 		NetworkManager.username = usernameInput.text;
-        NetworkManager.SetupPlayer();
+        PhotonNetwork.player.name = NetworkManager.username;
     }
 
     public void OnHelpComplete()
