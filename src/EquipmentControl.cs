@@ -68,7 +68,6 @@ public class EquipmentControl : MonoBehaviour
         // This overrides the serialized exit point, so ikGrenadeLeft must have at least two
         // children.
         grenadeExitPoint = ikGrenadeLeft.GetChild(1);
-        grenadePrefab = Resources.Load<GameObject>("Prefabs/Equipment/Resources/" + grenadeType);
         pV = player.GetComponent<PhotonView>();
 
 
@@ -85,6 +84,7 @@ public class EquipmentControl : MonoBehaviour
         {
             SetupDefaultAbilities();
         }
+        grenadePrefab = Resources.Load<GameObject>("Prefabs/Equipment/Resources/" + grenadeType);
 
         if(NetworkManager.AmOwner(pV) && !player.IsBot())
         {

@@ -17,6 +17,7 @@ public class InteractableObject : MonoBehaviour {
 
 	PhotonView pV;
 	bool inRange;
+	bool wasHolding;
 
 	void Awake() {
 		pV = GetComponent<PhotonView>();
@@ -43,12 +44,15 @@ public class InteractableObject : MonoBehaviour {
 		if (col.GetComponent<Player>() != null && col.GetComponent<Player>() == collisionPlayer) { inRange = false; }
 	}
 
-	// Late, so the same key press cannot also drop the bag through EquipmentControl's Update.
+	// Late, and only when no bag was held last frame, so the press that takes a bag or drops one through
+	// EquipmentControl's Update does nothing else.
 	void LateUpdate() {
+		bool holding = collisionPlayer != null && collisionPlayer.GetEquipment().IsHoldingMoneyBag();
 		if (inRange && collisionPlayer != null && collisionPlayer.receiveInput && collisionPlayer.GetPlayerType() == Player.PlayerType.Criminal
-			&& !collisionPlayer.GetEquipment().IsHoldingMoneyBag() && !collisionPlayer.GetEquipment().IsPerformingAction() && Input.GetKeyDown(GameMaster.actionKey)) {
+			&& !holding && !wasHolding && !collisionPlayer.GetEquipment().IsPerformingAction() && Input.GetKeyDown(GameMaster.actionKey)) {
 			Take(collisionPlayer);
 		}
+		wasHolding = holding;
 	}
 
 	/// <summary>
