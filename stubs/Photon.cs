@@ -256,7 +256,6 @@ public class PhotonStream {
 	public PhotonStream(bool write, object[] incomingData) { this.write = write; data = new List<object>(incomingData ?? new object[0]); }
 	public bool isWriting { get { return write; } }
 	public bool isReading { get { return !write; } }
-	public int Count { get { return data.Count; } }
 	public void SendNext(object obj) { if (write) data.Add(obj); else Debug.LogError("Error: you cannot write/send to a stream that you are reading from!"); }
 	public object ReceiveNext() {
 		if (!write) return data[next++];

@@ -10,7 +10,6 @@ namespace XInputDotNetPure {
 	}
 	public struct GamePadTriggers { public float Left, Right; }
 	public struct GamePadState {
-		public bool IsConnected;
 		public GamePadButtons Buttons;
 		public GamePadThumbSticks ThumbSticks;
 		public GamePadTriggers Triggers;
@@ -29,7 +28,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes {
 		public static implicit operator int(ObscuredInt value) { return value.Value; }
 		public static ObscuredInt operator ++(ObscuredInt o) { return o.Value + 1; }
 		public static ObscuredInt operator --(ObscuredInt o) { return o.Value - 1; }
-		public override string ToString() { return Value.ToString(); }
 	}
 	public struct ObscuredFloat {
 		int key, hidden;
@@ -44,7 +42,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes {
 		}
 		public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
 		public static implicit operator float(ObscuredFloat value) { return value.Value; }
-		public override string ToString() { return Value.ToString(); }
 	}
 	// Kept in PlayerPrefs with key and value XORed with a fixed key and base64-encoded.
 	public static class ObscuredPrefs {

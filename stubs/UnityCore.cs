@@ -77,7 +77,6 @@ namespace UnityEngine {
 		internal bool dead;
 		string _name;
 		public virtual string name { get => _name; set => _name = value; }
-		public int GetInstanceID() => id;
 		public override int GetHashCode() => id;
 		public override bool Equals(object o) => o is Object x ? this == x : o == null && dead;
 		public static bool operator ==(Object a, Object b) {
@@ -191,14 +190,12 @@ namespace UnityEngine {
 		public GameObject gameObject => go;
 		public Transform transform => go.transform;
 		public override string name { get => go.name; set => go.name = value; }
-		public string tag { get => go.tag; set => go.tag = value; }
 		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
 	}
 	public class Behaviour : Component {
@@ -226,7 +223,6 @@ namespace UnityEngine {
 		public bool activeSelf { get; internal set; } = true;
 		public string tag = "Untagged";
 		public int layer;
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components) {
 			this.name = name;
 			all.Add(this);
@@ -268,12 +264,7 @@ namespace UnityEngine {
 			l.AddRange(comps.OfType<T>());
 			foreach (Transform t in transform.children) t.go.Collect(l, inactive);
 		}
-		public T GetComponentInParent<T>() {
-			for (Transform t = transform; !(t is null); t = t._parent) if (t.go.GetComponent(typeof(T)) is Component c) return (T)(object)c;
-			return default;
-		}
 		public void SetActive(bool value) { if (activeSelf == value) return; activeSelf = value; Refresh(); }
-		public bool CompareTag(string t) => tag == t;
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
 			bool got = false;
 			if (activeInHierarchy) foreach (Component c in comps.ToArray()) got |= Host.Send(c, methodName, value);
@@ -441,7 +432,6 @@ namespace UnityEngine {
 		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static bool HasKey(string key) => P.ContainsKey(key);
-		public static void DeleteKey(string key) { if (P.Remove(key)) Save(); }
 		public static void Save() => File.WriteAllLines(file, P.Select(e => (e.Value is int ? "i" : e.Value is float ? "f" : "s") + "\t"
 			+ Uri.EscapeDataString(e.Key) + "\t" + Uri.EscapeDataString(Convert.ToString(e.Value, CultureInfo.InvariantCulture))));
 	}

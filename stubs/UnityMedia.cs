@@ -42,8 +42,6 @@ namespace UnityEngine {
 		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
 		public Color[] GetPixels() => (Color[])pixels.Clone();
 		public void SetPixels(Color[] colors) => System.Array.Copy(colors, pixels, pixels.Length);
-		public Color GetPixel(int x, int y) => pixels[y * width + x];
-		public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
 		public void Apply() { }
 	}
 	public class Sprite : Object { }
@@ -67,17 +65,11 @@ namespace UnityEngine {
 		public void SetLayerWeight(int layer, float weight) => V["layer " + layer] = weight;
 		public float GetLayerWeight(int layer) => Get("layer " + layer, layer == 0 ? 1f : 0f);
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 p) => V["IKPosition " + goal] = p;
-		public Vector3 GetIKPosition(AvatarIKGoal goal) => Get<Vector3>("IKPosition " + goal);
 		public void SetIKPositionWeight(AvatarIKGoal goal, float w) => V["IKPositionWeight " + goal] = w;
-		public float GetIKPositionWeight(AvatarIKGoal goal) => Get<float>("IKPositionWeight " + goal);
 		public void SetIKRotation(AvatarIKGoal goal, Quaternion r) => V["IKRotation " + goal] = r;
-		public Quaternion GetIKRotation(AvatarIKGoal goal) => Get("IKRotation " + goal, Quaternion.identity);
 		public void SetIKRotationWeight(AvatarIKGoal goal, float w) => V["IKRotationWeight " + goal] = w;
-		public float GetIKRotationWeight(AvatarIKGoal goal) => Get<float>("IKRotationWeight " + goal);
 		public void SetIKHintPosition(AvatarIKHint hint, Vector3 p) => V["IKHintPosition " + hint] = p;
-		public Vector3 GetIKHintPosition(AvatarIKHint hint) => Get<Vector3>("IKHintPosition " + hint);
 		public void SetIKHintPositionWeight(AvatarIKHint hint, float w) => V["IKHintPositionWeight " + hint] = w;
-		public float GetIKHintPositionWeight(AvatarIKHint hint) => Get<float>("IKHintPositionWeight " + hint);
 		public void SetLookAtPosition(Vector3 p) => V["LookAtPosition"] = p;
 		public void SetLookAtWeight(float w) => V["LookAtWeight"] = w;
 	}
@@ -94,7 +86,6 @@ namespace UnityEngine {
 			if (!isActiveAndEnabled || clip == null) return;
 			on = true; start = Time.time; played.Add(clip.name);
 		}
-		public void Stop() { on = false; }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { if (clip != null && isActiveAndEnabled) played.Add(clip.name); }
 	}
 	public class ParticleSystem : Component {

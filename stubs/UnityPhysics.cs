@@ -62,16 +62,11 @@ namespace UnityEngine {
 	}
 	public class Collision {
 		public Collider collider;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
-		public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
-		public GameObject gameObject => transform.gameObject;
 	}
 	public struct RaycastHit {
 		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider == null ? null : rigidbody != null ? rigidbody.transform : collider.transform;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 	public static class Physics {
 		public const int DefaultRaycastLayers = ~4;

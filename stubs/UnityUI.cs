@@ -6,16 +6,13 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction<T0>(T0 arg0);
 	public class UnityEventBase {
 		protected List<System.Delegate> calls = new List<System.Delegate>();
-		public void RemoveAllListeners() { calls.Clear(); }
 	}
 	public class UnityEvent : UnityEventBase {
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void Invoke() { foreach (UnityAction call in calls.ToArray()) call?.Invoke(); }
 	}
 	public class UnityEvent<T0> : UnityEventBase {
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in calls.ToArray()) call?.Invoke(arg0); }
 	}
 }
@@ -53,7 +50,6 @@ namespace UnityEngine.UI {
 		public UnityEvent<int> onValueChanged = new UnityEvent<int>();
 		public int value { get => v; set { if (v == value || options.Count == 0) return; v = Mathf.Clamp(value, 0, options.Count - 1); RefreshShownValue(); onValueChanged.Invoke(v); } }
 		public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
-		public void ClearOptions() { options.Clear(); v = 0; RefreshShownValue(); }
 		public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > 0 ? options[Mathf.Clamp(v, 0, options.Count - 1)].text : ""; }
 	}
 	public class InputField : Selectable {

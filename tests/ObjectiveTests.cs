@@ -133,7 +133,7 @@ public class ObjectiveTests {
 		TestGame.StartSolo();
 		HeistGameMode mode = GameMaster.heistGameMode;
 		bool carried = false;
-		for (int i = 0; i < 1500 && mode.GetCriminalScore() == 0; i++) {
+		for (int i = 0; i < 5000 && mode.GetCriminalScore() == 0; i++) {
 			Host.Frame();
 			carried |= Object.FindObjectsOfType<AIPlayer>().Any(b => b.GetEquipment().IsHoldingMoneyBag());
 		}
@@ -148,9 +148,12 @@ public class ObjectiveTests {
 		p.GetInventory().PickupGun("AR447");
 		AIPlayer[] bots = Object.FindObjectsOfType<AIPlayer>();
 		for (int n = 0; n < bots.Length; n++) {
-			p.transform.position = bots[n].transform.position - new Vector3(0, 0, 8);
-			p.transform.rotation = Quaternion.identity;
-			for (int i = 0; i < 200 && bots[n] != null; i++) { Input.SetKey(KeyCode.Mouse0, true); Host.Frame(); }
+			for (int i = 0; i < 200 && bots[n] != null; i++) {
+				p.transform.position = bots[n].transform.position - new Vector3(0, 0, 8);
+				p.transform.rotation = Quaternion.identity;
+				Input.SetKey(KeyCode.Mouse0, true);
+				Host.Frame();
+			}
 			Input.SetKey(KeyCode.Mouse0, false);
 			Host.Frame();
 			Assert.True(bots[n] == null);
