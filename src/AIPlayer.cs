@@ -31,6 +31,7 @@ public class AIPlayer : Player {
 		botID = id;
 		gameObject.name = (playerType == PlayerType.Police ? "CopPlayer" : "CriminalPlayer") + id;
 		username = gameObject.name;
+		specCamera.playerName = username;
 	}
 
 	void RPC_SetBotID(int id) {

@@ -16,6 +16,7 @@ public static class AudioManager {
 	}
 
 	static public void PlayOneShot(AudioSource source, AudioClip clip, float volume) {
+		source.clip = clip;
 		source.PlayOneShot(clip, volume * masterVolume);
 	}
 }

@@ -524,7 +524,7 @@ public class EquipmentControl : MonoBehaviour
                 EnableAnimator();
                 moneybagObj.layer = LayerMask.NameToLayer("Default");
             }
-            else
+            else if (!player.IsBot())
             {
                 GameMaster.hud.ToggleCriminalInstructions(true);
                 GameMaster.hud.ChangeCriminalInstructions("Drop off the moneybags");
@@ -546,7 +546,7 @@ public class EquipmentControl : MonoBehaviour
             // player, so one bag appears per drop.
             if (NetworkManager.AmOwner(pV))
             {
-                GameMaster.hud.ToggleCriminalInstructions(false);
+                if (!player.IsBot()) { GameMaster.hud.ToggleCriminalInstructions(false); }
 
                 Vector3 spawnPos = transform.position;
                 spawnPos.y += 5;

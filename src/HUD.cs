@@ -410,6 +410,7 @@ public class HUD : MonoBehaviour {
         if(GameMaster.myGun != null) {
             gunTypeText.text = GameMaster.myGun.GetGunName();
             ammoText.text = GameMaster.myGun.GetBulletsLeft().ToString();
+            magText.text = GameMaster.myGun.GetMagazineCapacity().ToString();
         }
         else {
             gunTypeText.text = "none";

@@ -63,6 +63,7 @@ public class SpectatorCameraControl : MonoBehaviour {
 
 	public void SpectateFirstCamera() {
 		GameMaster.myRagdoll.GetComponent<RagdollControl>().DisableCamera();
+		currentSpectateCam = 0;
 		Spectate(0);
 	}
 

@@ -159,9 +159,27 @@ public class LevelTests {
 		Assert.Equal(first, Watching().Single().GetComponent<SpectatorCamera>().playerName);
 		TestGame.Press(KeyCode.D);
 		Assert.Equal(Watching().Single().GetComponent<SpectatorCamera>().playerName, Txt("spectateText"));
-		Assert.NotEqual(first, Txt("spectateText"));
+		string second = Txt("spectateText");
+		Assert.NotEqual(first, second);
 		TestGame.Press(KeyCode.A);
 		Assert.Equal(first, Txt("spectateText"));
+		// Stepping on to the last camera reaches the bots' own cameras, named after them.
+		string[] seen = Enumerable.Range(0, 8).Select(i => { TestGame.Press(KeyCode.D); return Txt("spectateText"); }).ToArray();
+		Assert.Contains(TestGame.Find<AIPlayer>().username, seen);
+
+		// The next round brings the player back; a second death opens on the first camera again and D steps to the second.
+		Host.Frames(80);
+		SetProp("CL", 0);
+		Host.Frames(255);
+		Assert.False(Shown("deathScreen") || Shown("cameraOperationScreen"));
+		Assert.Empty(Watching());
+		Assert.True(GameMaster.myPlayer != null && (bool)PhotonNetwork.player.CustomProperties["alive"] && Shown("inGameScreen"));
+		p = GameMaster.myPlayer;
+		p.Hit(1000, p.transform.position, Vector3.forward, false, 0, true);
+		Host.Frames(151);
+		Assert.Equal(first, Txt("spectateText"));
+		TestGame.Press(KeyCode.D);
+		Assert.Equal(second, Txt("spectateText"));
 	}
 
 	static Camera[] Watching() { return UnityEngine.Object.FindObjectsOfType<Camera>().Where(c => c.enabled && c.CompareTag("SpectateCamera")).ToArray(); }
@@ -188,9 +206,9 @@ public class LevelTests {
 		Assert.Equal((1, "0:00"), ((int)Prop("copScore"), Txt("timerText")));
 	}
 
-	// Spectating: A stops at the first camera, a lost camera falls back to the first, and the next round ends it all.
+	// Spectating: A stops at the first camera, and a lost camera falls back to the first one left.
 	[Fact]
-	public void SpectatingBoundsLostCameraAndNextRoundRespawn() {
+	public void SpectatingStopsAtTheFirstCameraAndALostCameraFallsBack() {
 		TestGame.StartSolo();
 		Host.Frames(250);
 		Player p = GameMaster.myPlayer;
@@ -199,18 +217,10 @@ public class LevelTests {
 		string first = Txt("spectateText");
 		TestGame.Press(KeyCode.A);
 		Assert.Equal(first, Txt("spectateText"));
-		TestGame.Press(KeyCode.D);
-		Assert.NotEqual(first, Txt("spectateText"));
 		UnityEngine.Object.Destroy(Watching().Single().gameObject);
 		Host.Frames(2);
-		Assert.Equal(first, Txt("spectateText"));
-		Assert.Single(Watching());
-
-		SetProp("CL", 0);
-		Host.Frames(255);
-		Assert.False(Shown("deathScreen") || Shown("cameraOperationScreen"));
-		Assert.Empty(Watching());
-		Assert.True(GameMaster.myPlayer != null && (bool)PhotonNetwork.player.CustomProperties["alive"] && Shown("inGameScreen"));
+		Assert.NotEqual(first, Txt("spectateText"));
+		Assert.Equal(Watching().Single().GetComponent<SpectatorCamera>().playerName, Txt("spectateText"));
 	}
 
 	[Fact]

@@ -85,6 +85,14 @@ public class ObjectiveTests {
 	[Fact]
 	public void J25_CriminalTakesDropsAndDeliversEveryBag() {
 		TestGame.StartSolo();
+		Text instructions = Get<GameObject>(GameMaster.hud, "criminalInstructionText").GetComponent<Text>();
+		// A bot's pickup is the bot's alone: the police host is shown no robbers' prompt.
+		AIPlayer bot = TestGame.Find<AIPlayer>();
+		GameObject.FindGameObjectsWithTag("MoneyBag")[0].GetComponent<InteractableObject>().Take(bot);
+		Host.Frames(2);
+		Assert.True(bot.GetEquipment().IsHoldingMoneyBag() && instructions.text != "Drop off the moneybags");
+		bot.GetEquipment().DropMoneyBag();
+		Host.Frames(2);
 		RemoveBots();
 		HeistGameMode mode = GameMaster.heistGameMode;
 		NetworkManager.DestroyObject(GameMaster.myPlayer.gameObject);
@@ -93,7 +101,6 @@ public class ObjectiveTests {
 		Host.Frames(300);
 		Player p = GameMaster.myPlayer;
 		EquipmentControl e = p.GetEquipment();
-		Text instructions = Get<GameObject>(GameMaster.hud, "criminalInstructionText").GetComponent<Text>();
 		Assert.Equal(Player.PlayerType.Criminal, p.GetPlayerType());
 		for (int left = 3; left >= 0; left--) {
 			GameObject bag = GameObject.FindGameObjectsWithTag("MoneyBag")[0];

@@ -12,6 +12,7 @@ public class PlayerTests {
 	static void Axis(string a, float v) { Input.SetAxis(a, v); Host.Frame(); Input.SetAxis(a, 0); }
 	static void Hit(Player p, float dmg, float height, Player by) { p.RPC_Hit(dmg, p.transform.position + Vector3.up * height, Vector3.forward, false, 0, false, by); Host.Frame(); }
 	static object Prop(string key) { return PhotonNetwork.player.CustomProperties[key]; }
+	static T Get<T>(object x, string field) { return (T)typeof(Player).GetField(field, Any).GetValue(x); }
 	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 	static object[] Write(Component c) {
 		PhotonStream s = new PhotonStream(true, null);
@@ -37,6 +38,8 @@ public class PlayerTests {
 		Hold(GameMaster.forwardKey, 10);
 		Assert.Equal((2.8f, 0f), (Mathf.Round(10 * (Me.transform.position.x - a.x)) / 10, Mathf.Round(Me.transform.position.z - a.z)));
 		Assert.Contains(Me.GetComponent<AudioSource>().played, c => c.StartsWith("Footstep"));
+		Hold(GameMaster.forwardKey, 60);   // more steps than clips: each step puts the clip it played back
+		Assert.DoesNotContain(null, Get<AudioClip[]>(Me, "footstepClips"));
 		Axis("Mouse Y", 100f);
 		Assert.Equal(290f, Me.GetFPSCam().transform.eulerAngles.x, 1);
 		a = Me.transform.position;
@@ -73,7 +76,7 @@ public class PlayerTests {
 	[Fact]
 	public void J17_AutoHoldsSemiPerPressReloadAimCrosshairAndBulletHoles() {
 		Gun gun = Armed("AR447");
-		Assert.Equal("30", Txt("ammoText"));
+		Assert.Equal(("30", "30"), (Txt("ammoText"), Txt("magText")));
 		Assert.True(Shown("crosshairImage") && Shown("dotImage"));
 		Axis("Mouse Y", -10f);   // look 20 degrees down at the floor
 		Hold(GameMaster.shootKey, 10);
