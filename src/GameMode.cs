@@ -351,8 +351,10 @@ public abstract class GameMode : MonoBehaviour {
 
 	public void LeaveGame() {
 		ShowCursor();
+		// The menu starts as it does on a fresh start: disconnected, ready to connect again.
 		if (!NetworkManager.isOffline) {
-			NetworkManager.LeaveRoom();
+			NetworkManager.Disconnect();
+			NetworkManager.isOffline = true;
 		}
 		SceneManager.LoadScene("menu");
 	}

@@ -148,8 +148,8 @@ public static class PhotonNetwork {
 		if (room == null || !room.players.Contains(player)) { Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one."); return false; }
 		long t = clock.ElapsedMilliseconds;
 		Quit(room);
-		// The client is back in the lobby; only connecting sends OnJoinedLobby.
-		Reply(t, () => { LeftRoom(); lobby = true; Host.Broadcast("OnLeftRoom"); });
+		// The client goes back to the master server and, a frame later, into the lobby again.
+		Reply(t, () => { LeftRoom(); Host.Broadcast("OnLeftRoom"); Reply(t, () => { lobby = true; Host.Broadcast("OnJoinedLobby"); }); });
 		return true;
 	}
 	static void Quit(Room r) {

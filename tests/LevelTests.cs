@@ -139,6 +139,16 @@ public class LevelTests {
 		Assert.Equal("bank", Scene());
 		Host.Frames(10);
 		Assert.Equal(("menu", false), (Scene(), PhotonNetwork.inRoom));
+		// The menu works as on a fresh start: it connects, hosts and starts a new game.
+		MainMenu menu = TestGame.Find<MainMenu>();
+		menu.OnOnlineClick();
+		Host.Frames(3);
+		Assert.True(Shown("Help"));
+		menu.OnCreateMatchClick();
+		Host.Frames(3);
+		menu.OnJoinGameClick();
+		Host.Frames(5);
+		Assert.Equal(("bank", "ROUND 1"), (Scene(), Txt("roundDisplayText")));
 	}
 
 	[Fact]

@@ -115,7 +115,7 @@ public class LobbyTests {
 	}
 
 	[Fact]
-	public void LobbyButtonStartsTheLevelWithTeamsAndLeavingReturnsToStart() {
+	public void LobbyButtonStartsTheLevelWithTeamsAndLeavingGoesBackToHelp() {
 		MainMenu m = Connect(Rooms);
 		m.OnServerListClick();
 		Server(m, "Alpha (p1)").onClick.Invoke();
@@ -123,7 +123,8 @@ public class LobbyTests {
 		Assert.Equal(("Join Game", 1), (Child(m.joinGameBtn.transform, 0), m.playerList.transform.childCount));
 		m.ReturnToMenu();
 		Host.Frames(2);
-		Assert.Equal(("Start", false, 0), (Shown(m), PhotonNetwork.inRoom, m.playerList.transform.childCount));
+		// Back in the lobby, the menu goes on from the Help screen.
+		Assert.Equal(("Help", false, 0), (Shown(m), PhotonNetwork.inRoom, m.playerList.transform.childCount));
 		// No name or password given, as at a fresh start: a public room with a generated name.
 		NetworkManager.hostRoomName = "roomName";
 		HostRoom(m, "", "");
