@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 public static class Program {
@@ -67,12 +68,12 @@ public static class Program {
 		return t.gameObject;
 	}
 
-	// A shown button named so or labelled so is pressed. Else, as a UI button wired to it would: the public handler
+	// A shown button named so or labelled so, with a listener, is pressed. Else, as a UI button wired to it would: the public handler
 	// on the first active, enabled behaviour that has it. The mouse messages (OnMouseDown/OnMouseUp) are sent as the
 	// engine sends them to the object under the mouse.
 	static void Click(string label, string handler, string arg) {
 		Button button = All().Where(t => t.gameObject.activeInHierarchy).Select(t => t.GetComponent<Button>())
-			.FirstOrDefault(b => b != null && (b.name == label || b.GetComponentsInChildren<Text>().Any(t => t.text == label)));
+			.FirstOrDefault(b => b != null && Wired(b) && (b.name == label || b.GetComponentsInChildren<Text>().Any(t => t.text == label)));
 		if (button != null) { button.onClick.Invoke(); return; }
 		foreach (MonoBehaviour b in All().Where(t => t.gameObject.activeInHierarchy).SelectMany(t => t.GetComponents<MonoBehaviour>()).Where(b => b.enabled)) {
 			MethodInfo m = b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
@@ -84,6 +85,8 @@ public static class Program {
 		}
 		throw new Exception("no active handler " + handler);
 	}
+
+	static bool Wired(Button b) { return ((System.Collections.ICollection)typeof(UnityEventBase).GetField("calls", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b.onClick)).Count > 0; }
 
 	// As a user would: a Toggle, Slider, Dropdown (index or option text) or InputField changed, raising onValueChanged.
 	static void Set(string name, string value) {

@@ -216,7 +216,7 @@ public abstract class GameMode : MonoBehaviour {
 
 		PhotonPlayer mvp = NetworkManager.MyPlayer();
 		foreach (PhotonPlayer player in PhotonNetwork.playerList) {
-			if (NetworkManager.GetOtherPlayerProperty(player, "score") is int score && score > (int)NetworkManager.GetOtherPlayerProperty(mvp, "score")) {
+			if ((int)NetworkManager.GetOtherPlayerProperty(player, "score") > (int)NetworkManager.GetOtherPlayerProperty(mvp, "score")) {
 				mvp = player;
 			}
 		}
@@ -311,7 +311,7 @@ public abstract class GameMode : MonoBehaviour {
 	//----Announcements----//
 
 	[PunRPC]
-	void SendAnnouncement(string topText, string bottomText, float time) {
+	protected void SendAnnouncement(string topText, string bottomText, float time) {
 		GameMaster.hud.ShowAnnouncement(topText, bottomText, time);
 	}
 

@@ -6,7 +6,6 @@ using UnityEngine;
 /// </summary>
 public class RagdollControl : MonoBehaviour {
 	[SerializeField] GameObject modelObject;
-	[SerializeField] Transform pelvis;
 
 	PhotonView pV;
 	Camera cam;
@@ -18,10 +17,6 @@ public class RagdollControl : MonoBehaviour {
 
 	void Start() {
 		if (NetworkManager.AmOwner(pV)) { GameMaster.myRagdoll = gameObject; }
-	}
-
-	void LateUpdate() {
-		if (cam.enabled) { cam.transform.LookAt(pelvis.position); }
 	}
 
 	public void HitForce(float force, Vector3 direction, Vector3 position) {

@@ -220,20 +220,13 @@ public static class PhotonNetwork {
 		if (target == null ? to == player : target is PhotonTargets.All or PhotonTargets.AllBuffered || target == PhotonTargets.MasterClient && isMasterClient) Execute(view, method, args);
 		else if (target is PhotonTargets.AllViaServer or PhotonTargets.AllBufferedViaServer) Reply(clock.ElapsedMilliseconds, () => Execute(view, method, args));
 	}
-	// The type's methods with the private ones of its bases.
-	static IEnumerable<MethodInfo> Methods(System.Type t) {
-		BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-		IEnumerable<MethodInfo> ms = t.GetMethods(all);
-		for (System.Type b = t.BaseType; b != null; b = b.BaseType) ms = ms.Concat(b.GetMethods(all | BindingFlags.DeclaredOnly).Where(m => m.IsPrivate));
-		return ms;
-	}
 	// Every [PunRPC] method of that name on the view's components whose parameters take the arguments (plus a PhotonMessageInfo).
 	static void Execute(PhotonView view, string method, object[] args) {
 		if (view == null) { Debug.LogWarning("Received RPC \"" + method + "\" for a PhotonView that does not exist!"); return; }
 		int found = 0, calls = 0;
 		foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>())
-			foreach (MethodInfo m in Methods(b.GetType())) {
-				if (m.Name != method || !m.IsDefined(typeof(PunRPC), true)) continue;
+			foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)) {
+				if (m.Name != method || !m.IsDefined(typeof(PunRPC), false)) continue;
 				found++;
 				ParameterInfo[] ps = m.GetParameters();
 				bool info = ps.Length == args.Length + 1 && ps[args.Length].ParameterType == typeof(PhotonMessageInfo);

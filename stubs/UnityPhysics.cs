@@ -112,6 +112,15 @@ namespace UnityEngine {
 			Rigidbody r = c.attachedRigidbody;
 			if (r != null && r.gameObject != c.gameObject) r.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
+		// Moves the body by its share of the overlap g along axis k, side s. Its share of the speed into the surface is
+		// stopped; friction (Unity's default 0.6) slows the sliding by 0.6 of that.
+		static void Push(Rigidbody r, int k, float s, float g, float share) {
+			r.transform.position += Axis(k, s * g * share);
+			float vn = C(r.velocity, k);
+			if (vn * s >= 0f) return;
+			Vector3 t = r.velocity - Axis(k, vn);
+			r.velocity = t * System.Math.Max(0f, 1f - 0.6f * share * Mathf.Abs(vn) / t.magnitude) + Axis(k, vn * (1f - share));
+		}
 		/// <summary>Called by Host.Frame after the FixedUpdate messages: moves rigidbodies, sends collision and trigger messages.</summary>
 		internal static void Simulate(float deltaTime) {
 			foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) if (r.gameObject.activeInHierarchy) r.Step(deltaTime);
@@ -134,13 +143,12 @@ namespace UnityEngine {
 					if (!touching.Contains((cols[j], cols[i]))) touching.Add((cols[i], cols[j]));
 					if (g <= 0f) continue;
 					float s = C(bs[i].center, k) < C(bs[j].center, k) ? -1f : 1f;
-					r.transform.position += Axis(k, s * g);
-					for (int m = 0; m < n; m++) if (ReferenceEquals(rbs[m], r)) bs[m] = cols[m].bounds;
-					float vn = C(r.velocity, k);
-					if (vn * s >= 0f) continue;
-					// The speed into the surface is stopped; friction (Unity's default 0.6) slows the sliding by 0.6 of it.
-					Vector3 t = r.velocity - Axis(k, vn);
-					r.velocity = t * System.Math.Max(0f, 1f - 0.6f * Mathf.Abs(vn) / t.magnitude);
+					// A moving body on the other side takes part of the push: each moves by the other's part of their masses.
+					Rigidbody o = rbs[j] != null && !rbs[j].isKinematic ? rbs[j] : null;
+					float share = o == null ? 1f : o.mass / (r.mass + o.mass);
+					Push(r, k, s, g, share);
+					if (o != null) Push(o, k, -s, g, 1f - share);
+					for (int m = 0; m < n; m++) if (ReferenceEquals(rbs[m], r) || ReferenceEquals(rbs[m], o)) bs[m] = cols[m].bounds;
 				}
 			}
 			foreach (var p in touching) if (!contacts.Contains(p) && !contacts.Contains((p.Item2, p.Item1)))

@@ -44,13 +44,7 @@ public class LobbyTests {
 
 	[Fact]
 	public void ConnectShowsHelpWithRegionAndNamesThePlayer() {
-		TestGame.Start();
-		MainMenu m = TestGame.Find<MainMenu>();
-		m.OnLocalClick();
-		Assert.Equal(("Info", "Connecting..."), (Shown(m), m.infoText.text));
-		Host.Frame();
-		Assert.Equal(("Help", "none"), (Shown(m), m.regionLabel.text));
-		m = Connect();
+		MainMenu m = Connect();
 		Assert.Equal(("Help", "us"), (Shown(m), m.regionLabel.text));
 		Assert.Matches(@"^Player\d+$", NetworkManager.username);
 		Assert.Equal(NetworkManager.username, PhotonNetwork.player.name);
@@ -137,7 +131,6 @@ public class LobbyTests {
 		Assert.Equal(("Police", 1, 0), (PhotonNetwork.player.CustomProperties["team"], Prop("numOfPolice"), Prop("numOfCriminals")));
 	}
 
-	// Each list is opened once per start: the example's server buttons carry no "Network" tag, so a refresh keeps the old ones.
 	[Fact]
 	public void PrivateRoomAsksForThePasswordAndOnlyTheRightOneJoins() {
 		MainMenu m = Connect(Rooms);

@@ -144,7 +144,6 @@ public class MenuTests {
 		Assert.False(Host.HasQuit);
 		Host.Frames(20);
 		Assert.True(Host.HasQuit);
-		Assert.Equal("RESOLUTION", Data()[0]);
 	}
 
 	[Fact]

@@ -119,6 +119,7 @@ public class ObjectiveTests {
 				bag = GameObject.FindGameObjectsWithTag("MoneyBag").Single(b => b.GetComponent<InteractableObject>().ownerPlayer == PhotonNetwork.player);
 				float y = bag.transform.position.y;
 				Assert.True(y > p.transform.position.y + 4f);
+				p.transform.position += new Vector3(3, 0, 0);   // out from under it
 				Host.Frames(100);
 				Assert.True(bag.transform.position.y < y - 3f);
 			}

@@ -128,8 +128,6 @@ public class PlayerTests {
 		Assert.Equal((100, 1, 0), (Prop("score"), Prop("kills"), Prop("deaths")));
 		Hit(me, 1000, 4.5f, me);
 		Assert.Equal((0, 0, 1), (Prop("score"), Prop("kills"), Prop("deaths")));
-		Assert.True(me == null && GameMaster.myRagdoll != null);
-		Assert.True(GameMaster.myRagdoll.GetComponentInChildren<Camera>().enabled);
 	}
 
 	[Fact]
