@@ -78,7 +78,7 @@ public class PlayerTests {
 		Gun gun = Armed("AR447");
 		Assert.Equal(("30", "30"), (Txt("ammoText"), Txt("magText")));
 		Assert.True(Shown("crosshairImage") && Shown("dotImage"));
-		Axis("Mouse Y", -15f);   // look 30 degrees down at the floor, well short of the vault
+		Axis("Mouse Y", -15f);   // look 30 degrees down at the floor
 		Hold(GameMaster.shootKey, 10);
 		Assert.Equal(28, gun.GetBulletsLeft());
 		Assert.Equal("28", Txt("ammoText"));
