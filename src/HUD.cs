@@ -698,6 +698,7 @@ public class HUD : MonoBehaviour {
 
     public void HideAnnoucement() {
         announcementText.enabled = false;
+        bottomAnnouncementText.enabled = false;
     }
 
     public Toggle GetCCToggle() {

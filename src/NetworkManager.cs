@@ -339,7 +339,7 @@ public class NetworkManager : MonoBehaviour {
             _spawnPos.y += 5.0f;
             DropPrefab("MoneyBag", _spawnPos, _player.transform.rotation);
         } 
-        if (_team != string.Empty){
+        if (!string.IsNullOrEmpty(_team)){
             UpdateRoomProperties("numOf" + _team, (int)GetRoomProperty("numOf" + _team) - 1);
             if((bool)oldPlayer.CustomProperties["alive"] && _team == "Criminals")
                 UpdateRoomProperties("CL", (int)GetRoomProperty("CL") - 1);
@@ -350,7 +350,7 @@ public class NetworkManager : MonoBehaviour {
     }
 
     public void SetupTeams(){
-        int total = Room().PlayerCount;
+        int total = PhotonNetwork.playerList.Length;
         int rand = Random.Range(0, total);
         PhotonPlayer cop = PhotonNetwork.playerList[rand];
         if(Input.GetKey(KeyCode.Alpha1)){
@@ -386,7 +386,7 @@ public class NetworkManager : MonoBehaviour {
     //RPC that is sent to the master client to update the number of players for each team
     [PunRPC]
     private void UpdatePlayersLeft(string team){
-        UpdateRoomProperties("numOf" + team, (int)GetRoomProperty("numOf" + team) + 1);
+        if(!isOffline) UpdateRoomProperties("numOf" + team, (int)GetRoomProperty("numOf" + team) + 1);
         receivedPlayers++;
     }
 

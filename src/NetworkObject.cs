@@ -14,8 +14,10 @@ public class NetworkObject : Photon.MonoBehaviour {
     private Quaternion correctRotation;
 
     protected void Start () {
-        correctPosition = target.position;
-        correctRotation = target.rotation;
+        if(target != null){
+            correctPosition = target.position;
+            correctRotation = target.rotation;
+        }
 
         if(timeToDisable > 0.0f)
             Invoke("Disable", timeToDisable);

@@ -37,12 +37,12 @@ public class ObjectPool : MonoBehaviour
     {
         for (int i = 0; i < pooledObjects.Count; i++)
         {
-            // A destroyed entry compares equal to null; a new clone is appended and returned even
-            // when willGrow is false.
+            // A destroyed entry compares equal to null; a new clone takes its slot and is returned,
+            // even when willGrow is false.
             if (pooledObjects[i] == null)
             {
                 GameObject clone = (GameObject)Instantiate(prefab);
-                pooledObjects.Add(clone);
+                pooledObjects[i] = clone;
                 return clone;
             }
             if (!pooledObjects[i].activeInHierarchy)

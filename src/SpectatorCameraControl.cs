@@ -21,11 +21,13 @@ public class SpectatorCameraControl : MonoBehaviour {
 		
 	void Update() {
 		if(spectating) {
+			prevGamePadState = gamePadState;
+			gamePadState = GamePad.GetState(playerIndex);
 			HandleCameraOperation();
 			
-			// A watched camera whose object was destroyed compares equal to null, so the view
-			// falls back to the first camera.
-			if (spectateCameras[currentSpectateCam] == null) {
+			// A watched camera whose object was destroyed compares equal to null, or is past the end
+			// of the list, so the view falls back to the first camera.
+			if (currentSpectateCam >= spectateCameras.Count || spectateCameras[currentSpectateCam] == null) {
 				currentSpectateCam = 0;
 				Spectate(0);
 			}
@@ -90,6 +92,7 @@ public class SpectatorCameraControl : MonoBehaviour {
 		// All cameras are switched off first, so only one camera and one AudioListener stay
 		// active.
 		TurnOffAllSpectateCameras();
+		if (cameraIndex >= spectateCameras.Count) return;
 		spectateCameras[cameraIndex].enabled = true;
 		spectateCameras[cameraIndex].GetComponent<AudioListener>().enabled = true;
 

@@ -214,6 +214,10 @@ public class LevelTests {
 		m.SetSecondsLeft(0.03f);
 		Host.Frames(3);
 		Assert.Equal((1, "0:00"), ((int)Prop("copScore"), Txt("timerText")));
+		// A short announcement goes away whole once its time runs out.
+		Mode.RPC_SendAnnouncement("TOP", "BOTTOM", 0.1f);
+		Host.Frames(10);
+		Assert.False(GameObject.Find("bottomAnnouncementText").GetComponent<Text>().enabled);
 	}
 
 	// Spectating: A stops at the first camera, and a lost camera falls back to the first one left.
@@ -231,6 +235,11 @@ public class LevelTests {
 		Host.Frames(2);
 		Assert.NotEqual(first, Txt("spectateText"));
 		Assert.Equal(Watching().Single().GetComponent<SpectatorCamera>().playerName, Txt("spectateText"));
+		// With every camera gone the view has nothing to fall back to, and no frame throws.
+		foreach (GameObject c in GameObject.FindGameObjectsWithTag("SpectateCamera")) UnityEngine.Object.Destroy(c);
+		Host.Log.Clear();
+		Host.Frames(2);
+		Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
 	}
 
 	[Fact]
