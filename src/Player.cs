@@ -724,8 +724,9 @@ public class Player : MonoBehaviour
     }
     
     [PunRPC]
-    public void Hit(float damage, Vector3 hitPoint, Vector3 hitDirection, bool blood, int newDeathType, bool _bypassArmor)
+    public void Hit(float damage, Vector3 hitPoint, Vector3 hitDirection, bool blood, int newDeathType, bool _bypassArmor, int shooterViewID = 0)
     {
+        if (PhotonView.Find(shooterViewID) != null) { lastPlayerThatShotMe = PhotonView.Find(shooterViewID).GetComponent<Player>(); }
         if (isBot)
         {
             GetComponent<AIPlayer>().HitBot(damage, hitPoint, hitDirection, blood, newDeathType, _bypassArmor);
@@ -752,7 +753,7 @@ public class Player : MonoBehaviour
         if (hitPlayer != null) { lastPlayerThatShotMe = hitPlayer; }
         else { Debug.LogError("Hit player was null!"); }
         if (NetworkManager.isOffline) { Hit(damage, hitPoint, hitDirection, blood, newDeathType, _bypassArmor); }
-        else { NetworkManager.SendRPC("Hit", pV, PhotonTargets.All, damage, hitPoint, hitDirection, blood, newDeathType, _bypassArmor); }
+        else { NetworkManager.SendRPC("Hit", pV, PhotonTargets.All, damage, hitPoint, hitDirection, blood, newDeathType, _bypassArmor, hitPlayer != null ? hitPlayer.pV.viewID : 0); }
     }
 
     protected void CreateBloodHit()
