@@ -859,7 +859,7 @@ public class Gun : MonoBehaviour
 
 		endShooting = false;
 
-		if (gunType != GunType.Shotgun && gunType != GunType.Sniper)
+		if (gunType != GunType.Shotgun && gunType != GunType.Sniper && gunType != GunType.Launcher)
 			CreateShell ();
 		
 		bulletsLeft--;

@@ -26,7 +26,7 @@ public class NetworkGunHolder : NetworkObject {
 
     private void ProcessData(){
         if(syncAnimator){
-            animator.SetFloat("speed", Mathf.Lerp(animator.GetFloat("speed"), speed, 10.0f));
+            animator.SetFloat("speed", Mathf.Lerp(animator.GetFloat("speed"), speed, Time.deltaTime * 10.0f));
             animator.SetBool("sprinting", sprinting);
         }
     }

@@ -142,7 +142,7 @@ public class Player : MonoBehaviour
     protected void Start()
     {
         ObscuredCheatingDetector.StartDetection(OnCheatDetected);
-        Setup();
+        if (NetworkManager.AmOwner(pV) || isBot) { Setup(); }
     }
     private void OnCheatDetected() { GameMaster.hud.ShowError("ID #4024"); }
     protected void Setup()
@@ -620,7 +620,7 @@ public class Player : MonoBehaviour
     {
         if (NetworkManager.AmOwner(pV) && !isBot)
         {
-            if (lerpCrouch == true)
+            if (crouching)
             {
                 lerpCrouch = false;
                 RPC_Crouch(false);
