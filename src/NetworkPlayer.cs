@@ -43,12 +43,11 @@ public class NetworkPlayer : NetworkObject
     {
         if (syncAnimator)
         {
-            // Mathf.Lerp clamps t to 0..1, so t = 10 yields the received value outright, e.g.
-            // Lerp(0.2, 0.8, 10) = 0.8.
-            player.GetAnimator().SetFloat("speed", Mathf.Lerp(player.GetAnimator().GetFloat("speed"), speed, 10f));
-            player.GetAnimator().SetFloat("strafe", Mathf.Lerp(player.GetAnimator().GetFloat("strafe"), strafe, 10f));
-            player.GetAnimator().SetFloat("direction", Mathf.Lerp(player.GetAnimator().GetFloat("direction"), direction, 10f));
-            player.GetAnimator().SetFloat("crouched", Mathf.Lerp(player.GetAnimator().GetFloat("crouched"), crouched, 10f));
+            // The floats move a tenth of a second's worth towards the received values each frame.
+            player.GetAnimator().SetFloat("speed", Mathf.Lerp(player.GetAnimator().GetFloat("speed"), speed, Time.deltaTime * 10f));
+            player.GetAnimator().SetFloat("strafe", Mathf.Lerp(player.GetAnimator().GetFloat("strafe"), strafe, Time.deltaTime * 10f));
+            player.GetAnimator().SetFloat("direction", Mathf.Lerp(player.GetAnimator().GetFloat("direction"), direction, Time.deltaTime * 10f));
+            player.GetAnimator().SetFloat("crouched", Mathf.Lerp(player.GetAnimator().GetFloat("crouched"), crouched, Time.deltaTime * 10f));
             player.GetAnimator().SetBool("inAir", inAir);
             player.GetAnimator().SetBool("isStrafing", strafing);
             player.GetAnimator().SetBool("isCrouching", crouching);

@@ -85,12 +85,15 @@ public class PlayerTests {
 		ObjectWatcher[] holes = Object.FindObjectsOfType<ObjectWatcher>().Where(w => w.gameObject.activeInHierarchy).ToArray();
 		Assert.Equal(2, holes.Length);
 		Assert.All(holes, h => Assert.Equal(0f, h.transform.position.y, 1));
+		// A free hole that gets destroyed has its slot in the pool filled again, not added to.
+		int pooled = GameMaster.bulletHitPool.pooledObjects.Count;
+		Object.Destroy(GameMaster.bulletHitPool.pooledObjects[2]);
 
 		Me.GetInventory().PickupGun("DE601");
 		Host.Frames(5);
 		gun = Me.GetCurrentGun();
 		Hold(GameMaster.shootKey, 20);
-		Assert.Equal(6, gun.GetBulletsLeft());
+		Assert.Equal((6, pooled), (gun.GetBulletsLeft(), GameMaster.bulletHitPool.pooledObjects.Count));
 		Hold(GameMaster.reloadKey, 1);
 		Assert.True(gun.IsReloading());
 		Host.Frames(100);
