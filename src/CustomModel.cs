@@ -31,12 +31,13 @@ public class BodyPart : MonoBehaviour {
 
 	public void HandleCurrentMesh(){
 		// With no skin showing, both material slots get the clothing texture. Otherwise the last
-		// skin tone is reapplied, so switching meshes keeps the chosen skin.
+		// skin tone is reapplied, so switching meshes keeps the chosen skin; before any is chosen
+		// the model's default, white, is shown.
 		if(!hasSkinShowing[currentMesh]){
 			skinMesh.materials[0].mainTexture = customTextures[currentTex];
 			skinMesh.materials[1].mainTexture = customTextures[currentTex];
 		}else{
-			ChangeSkinTexture(currentSkinTex);
+			ChangeSkinTexture(currentSkinTex != null ? currentSkinTex : transform.parent.GetComponent<CustomModel>().whiteSkinTexture);
 		}
 	}
 	public void PreviousMesh(){

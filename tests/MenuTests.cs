@@ -172,6 +172,8 @@ public class MenuTests {
 		Host.Frame();
 		BodyPart h = e.malePoliceModel.head;
 		Texture asian = e.malePoliceModel.asianSkinTexture;
+		e.OnChangeHeadRight();
+		Assert.Equal(e.malePoliceModel.whiteSkinTexture, Tex(h, 0));
 		e.OnChangeSkin("Asian");
 		for (int i = 0; i < 3; i++) e.OnChangeHeadRight();
 		Assert.Equal((2, h.customMeshes[2], asian, (Texture)h.customTextures[0]), (h.currentMesh, MeshOf(h), Tex(h, 1), Tex(h, 0)));
