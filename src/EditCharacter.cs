@@ -41,13 +41,13 @@ public class EditCharacter : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        // The editor always opens on male police, whatever gender was saved. SetupModels still
-        // dresses the models of the saved genders.
-        currentPoliceGender = "Male";
-        currentCrimGender = "Male";
+        // The editor opens on police with the saved genders; nothing saved counts as male, as the
+        // spawned player does.
+        currentPoliceGender = GameMaster.myCustomPoliceCharacter.currentGender == "Female" ? "Female" : "Male";
+        currentCrimGender = GameMaster.myCustomCriminalCharacter.currentGender == "Female" ? "Female" : "Male";
         currentTeam = "Police";
         HideAllModels();
-        currentModel = malePoliceModel;
+        currentModel = currentPoliceGender == "Male" ? malePoliceModel : femalePoliceModel;
         currentModel.gameObject.SetActive(true);
         // Runs after currentModel is assigned, since it reads that model's accessory references.
         LoadAllAssets();

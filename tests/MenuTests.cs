@@ -108,6 +108,8 @@ public class MenuTests {
 		Assert.Equal(p.blackSkinTexture, Tex(p.head, 0));
 		Assert.True(p.hat.enabled && !p.armor.enabled && !p.vest.enabled && p.helmet.enabled);
 		Assert.Equal(e.criminalFemaleModel.legs.customMeshes[1], MeshOf(e.criminalFemaleModel.legs));
+		e.OnBackClick();
+		Assert.Equal(("Female", 1), (GameMaster.myCustomCriminalCharacter.currentGender, GameMaster.myCustomCriminalCharacter.currentLegs));
 	}
 
 	[Fact]
@@ -190,6 +192,10 @@ public class MenuTests {
 		GameMaster.CustomCharacter pc = GameMaster.myCustomPoliceCharacter, cc = GameMaster.myCustomCriminalCharacter;
 		Assert.Equal(("Female", false, "Male"), (pc.currentGender, pc.hasHelmet, cc.currentGender));
 		Assert.False(cc.hasArmor || cc.hasHat || cc.hasGlasses || cc.hasHelmet);
+		TestGame.Restart();
+		Menu().OnCharacterClick();
+		Host.Frame();
+		Assert.True(Menu().editCharacter.femalePoliceModel.gameObject.activeSelf);
 	}
 
 	[Fact]
