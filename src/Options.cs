@@ -107,7 +107,10 @@ public class Options : MonoBehaviour
     public void ToggleCC()
     {
         GameMaster.colorCorrection = ccToggle.isOn;
-        GameMaster.myPlayer.GetFPSCam().gameObject.GetComponent<ColorCorrectionCurves>().enabled = GameMaster.colorCorrection;
+        if (GameMaster.myPlayer != null)
+        {
+            GameMaster.myPlayer.GetFPSCam().gameObject.GetComponent<ColorCorrectionCurves>().enabled = GameMaster.colorCorrection;
+        }
         PlayerPrefs.SetInt("cc", Convert.ToInt32(GameMaster.colorCorrection));
     }
     //Change Resolution

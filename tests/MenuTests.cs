@@ -74,6 +74,13 @@ public class MenuTests {
 		Assert.Equal(70, PlayerPrefs.GetInt("fov"));
 		Assert.True(GameMaster.colorCorrection && GameMaster.myPlayer.GetFPSCam().GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>().enabled);
 		Assert.Equal(2f, PlayerPrefs.GetFloat("aim"));
+		// Dead in a solo game, no local player (the destroyed one set to null, as Unity sees it): the setting is still taken and saved.
+		TestGame.StartSolo();
+		GameMaster.myPlayer.Hit(1000, GameMaster.myPlayer.transform.position, Vector3.forward, false, 0, true);
+		GameMaster.myPlayer = null;
+		TestGame.Press(KeyCode.Escape);
+		TestGame.Find<Options>().ccToggle.isOn = false;
+		Assert.Equal((false, 0), (GameMaster.colorCorrection, PlayerPrefs.GetInt("cc")));
 	}
 
 	[Fact]
