@@ -208,7 +208,7 @@ public class MainMenu : MonoBehaviour
         for (int i = 0; i < Screen.resolutions.Length; i++)
         {
             Dropdown.OptionData data = new Dropdown.OptionData(Screen.resolutions[i].width + "x" + Screen.resolutions[i].height + " @" + Screen.resolutions[i].refreshRate + "Hz");
-            bool contains = res.Contains(data);
+            bool contains = res.Exists(o => o.text == data.text);
             if (!contains)
             {
                 res.Add(data);
@@ -740,11 +740,11 @@ public class MainMenu : MonoBehaviour
             int ping = NetworkManager.GetPing();
             ping = Mathf.Clamp(ping, 0, 999);
             string col = "<color=#00ff00ff>";
-            if (ping > 50 && ping < 100)
+            if (ping >= 50 && ping < 100)
             {
                 col = "<color=#ffff00ff>";
             }
-            else if (ping > 100)
+            else if (ping >= 100)
             {
                 col = "<color=#ff0000ff>";
             }

@@ -56,7 +56,7 @@ public class Options : MonoBehaviour
             // Format "1920x1080 @60Hz"; ChangeResolution parses this text back, so both must
             // change together.
             Dropdown.OptionData option = new Dropdown.OptionData(Screen.resolutions[i].width + "x" + Screen.resolutions[i].height + " @" + Screen.resolutions[i].refreshRate + "Hz");
-            bool contains = options.Contains(option);
+            bool contains = options.Exists(o => o.text == option.text);
 
             if (!contains)
             {
