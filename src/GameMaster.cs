@@ -159,6 +159,7 @@ public static class GameMaster {
 		File.AppendAllText("data.temp","AIMKEY\n"+aimKey.ToString()+"\n");
 		File.AppendAllText("data.temp","RELOADKEY\n"+reloadKey.ToString()+"\n");
 		File.AppendAllText("data.temp","MELEEKEY\n"+meleeKey.ToString()+"\n");
+		File.AppendAllText("data.temp","EQUIPMENTKEY\n"+equipmentKey.ToString()+"\n");
 		File.AppendAllText("data.temp","ACTIONKEY\n"+actionKey.ToString()+"\n");
 		File.AppendAllText("data.temp","ABILITY1KEY\n"+ability1Key.ToString()+"\n");
 		File.AppendAllText("data.temp","ABILITY2KEY\n"+ability2Key.ToString()+"\n");

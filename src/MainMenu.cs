@@ -183,6 +183,9 @@ public class MainMenu : MonoBehaviour
                 case "MELEEKEY":
                     GameMaster.meleeKey = (KeyCode)Enum.Parse(typeof(KeyCode), dataFile[i + 1]);
                     break;
+                case "EQUIPMENTKEY":
+                    GameMaster.equipmentKey = (KeyCode)Enum.Parse(typeof(KeyCode), dataFile[i + 1]);
+                    break;
                 case "PUSHTOTALKKEY":
                     GameMaster.pushToTalkKey = (KeyCode)Enum.Parse(typeof(KeyCode), dataFile[i + 1]);
                     break;
