@@ -56,7 +56,7 @@ public class Options : MonoBehaviour
             // Format "1920x1080 @60Hz"; ChangeResolution parses this text back, so both must
             // change together.
             Dropdown.OptionData option = new Dropdown.OptionData(Screen.resolutions[i].width + "x" + Screen.resolutions[i].height + " @" + Screen.resolutions[i].refreshRate + "Hz");
-            bool contains = options.Contains(option);
+            bool contains = options.Exists(o => o.text == option.text);
 
             if (!contains)
             {
@@ -107,7 +107,10 @@ public class Options : MonoBehaviour
     public void ToggleCC()
     {
         GameMaster.colorCorrection = ccToggle.isOn;
-        GameMaster.myPlayer.GetFPSCam().gameObject.GetComponent<ColorCorrectionCurves>().enabled = GameMaster.colorCorrection;
+        if (GameMaster.myPlayer != null)
+        {
+            GameMaster.myPlayer.GetFPSCam().gameObject.GetComponent<ColorCorrectionCurves>().enabled = GameMaster.colorCorrection;
+        }
         PlayerPrefs.SetInt("cc", Convert.ToInt32(GameMaster.colorCorrection));
     }
     //Change Resolution

@@ -74,6 +74,13 @@ public class MenuTests {
 		Assert.Equal(70, PlayerPrefs.GetInt("fov"));
 		Assert.True(GameMaster.colorCorrection && GameMaster.myPlayer.GetFPSCam().GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>().enabled);
 		Assert.Equal(2f, PlayerPrefs.GetFloat("aim"));
+		// Dead in a solo game, no local player (the destroyed one set to null, as Unity sees it): the setting is still taken and saved.
+		TestGame.StartSolo();
+		GameMaster.myPlayer.Hit(1000, GameMaster.myPlayer.transform.position, Vector3.forward, false, 0, true);
+		GameMaster.myPlayer = null;
+		TestGame.Press(KeyCode.Escape);
+		TestGame.Find<Options>().ccToggle.isOn = false;
+		Assert.Equal((false, 0), (GameMaster.colorCorrection, PlayerPrefs.GetInt("cc")));
 	}
 
 	[Fact]
@@ -108,6 +115,8 @@ public class MenuTests {
 		Assert.Equal(p.blackSkinTexture, Tex(p.head, 0));
 		Assert.True(p.hat.enabled && !p.armor.enabled && !p.vest.enabled && p.helmet.enabled);
 		Assert.Equal(e.criminalFemaleModel.legs.customMeshes[1], MeshOf(e.criminalFemaleModel.legs));
+		e.OnBackClick();
+		Assert.Equal(("Female", 1), (GameMaster.myCustomCriminalCharacter.currentGender, GameMaster.myCustomCriminalCharacter.currentLegs));
 	}
 
 	[Fact]
@@ -172,6 +181,8 @@ public class MenuTests {
 		Host.Frame();
 		BodyPart h = e.malePoliceModel.head;
 		Texture asian = e.malePoliceModel.asianSkinTexture;
+		e.OnChangeHeadRight();
+		Assert.Equal(e.malePoliceModel.whiteSkinTexture, Tex(h, 0));
 		e.OnChangeSkin("Asian");
 		for (int i = 0; i < 3; i++) e.OnChangeHeadRight();
 		Assert.Equal((2, h.customMeshes[2], asian, (Texture)h.customTextures[0]), (h.currentMesh, MeshOf(h), Tex(h, 1), Tex(h, 0)));
@@ -188,6 +199,10 @@ public class MenuTests {
 		GameMaster.CustomCharacter pc = GameMaster.myCustomPoliceCharacter, cc = GameMaster.myCustomCriminalCharacter;
 		Assert.Equal(("Female", false, "Male"), (pc.currentGender, pc.hasHelmet, cc.currentGender));
 		Assert.False(cc.hasArmor || cc.hasHat || cc.hasGlasses || cc.hasHelmet);
+		TestGame.Restart();
+		Menu().OnCharacterClick();
+		Host.Frame();
+		Assert.True(Menu().editCharacter.femalePoliceModel.gameObject.activeSelf);
 	}
 
 	[Fact]
