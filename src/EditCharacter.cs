@@ -365,8 +365,8 @@ public class EditCharacter : MonoBehaviour {
     }
 
     /// <summary>
-    /// Switching team always resets that team's gender to "Male", because OnChangeGender hides and
-    /// activates the models again.
+    /// Switching team shows that team's model in the gender it has, through OnChangeGender, which
+    /// hides and activates the models again.
     /// </summary>
     public void OnChangeTeam(string _team) {
         HideAllModels();
@@ -381,8 +381,8 @@ public class EditCharacter : MonoBehaviour {
             criminalMaleModel.gameObject.SetActive(true);
             currentModel = criminalMaleModel;
         }
-        // Sets this team's gender to "Male" and selects its male model.
-        OnChangeGender("Male");
+        // Keeps this team's gender and selects its model of that gender.
+        OnChangeGender(currentTeam == "Police" ? currentPoliceGender : currentCrimGender);
         LoadAllAssets();
     }
     /// <summary>

@@ -694,7 +694,7 @@ public class Player : MonoBehaviour
     [PunRPC]
     public void AddScore(int value)
     {
-        score = (int)NetworkManager.GetPlayerProperty("score") + value;
+        score = (int)(NetworkManager.GetPlayerProperty("score") ?? score) + value;
         NetworkManager.UpdatePlayerProperties("score", score);
     }
 
@@ -707,7 +707,7 @@ public class Player : MonoBehaviour
     [PunRPC]
     public void AddKills(int value)
     {
-        kills = (int)NetworkManager.GetPlayerProperty("kills") + value;
+        kills = (int)(NetworkManager.GetPlayerProperty("kills") ?? kills) + value;
         NetworkManager.UpdatePlayerProperties("kills", kills);
     }
 
@@ -719,7 +719,7 @@ public class Player : MonoBehaviour
 
     public void AddDeaths(int value)
     {
-        deaths = (int)NetworkManager.GetPlayerProperty("deaths") + value;
+        deaths = (int)(NetworkManager.GetPlayerProperty("deaths") ?? deaths) + value;
         NetworkManager.UpdatePlayerProperties("deaths", deaths);
     }
     

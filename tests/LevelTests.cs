@@ -29,6 +29,10 @@ public class LevelTests {
 		Assert.Equal((Player.PlayerType.Criminal, "Criminals", 1), (GameMaster.myPlayer.GetPlayerType(), Mode.GetTeam(), Mode.offlineCriminals));
 		Assert.Equal(0f, GameMaster.myPlayer.transform.position.z, 1);
 		Assert.True(Shown("inGameScreen"));
+		// Dying offline counts the death on the player itself and shows the death screen.
+		GameMaster.myPlayer.Hit(1000, Vector3.zero, Vector3.forward, false, 0, true);
+		Host.Frame();
+		Assert.True(GameMaster.myPlayer == null && Shown("deathScreen"));
 	}
 
 	[Fact]

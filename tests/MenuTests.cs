@@ -117,6 +117,10 @@ public class MenuTests {
 		Assert.Equal(e.criminalFemaleModel.legs.customMeshes[1], MeshOf(e.criminalFemaleModel.legs));
 		e.OnBackClick();
 		Assert.Equal(("Female", 1), (GameMaster.myCustomCriminalCharacter.currentGender, GameMaster.myCustomCriminalCharacter.currentLegs));
+		// Only looking at the criminal tab keeps the saved gender too.
+		e.OnChangeTeam("Criminals");
+		e.OnBackClick();
+		Assert.Equal("Female", GameMaster.myCustomCriminalCharacter.currentGender);
 	}
 
 	[Fact]
