@@ -71,11 +71,6 @@ public class EquipmentControl : MonoBehaviour
         pV = player.GetComponent<PhotonView>();
 
 
-        if (GameMaster.gameMode.prevGrenade != string.Empty)
-        {
-            SetGrenadeType(GameMaster.gameMode.prevGrenade);
-        }
-
         audioSource = GetComponent<AudioSource>();
 
         // Abilities are only allocated for the local human owner, so SwitchAbility and
@@ -83,6 +78,11 @@ public class EquipmentControl : MonoBehaviour
         if (NetworkManager.AmOwner(pV) && !player.IsBot())
         {
             SetupDefaultAbilities();
+
+            if (GameMaster.gameMode.prevGrenade != string.Empty)
+            {
+                SetGrenadeType(GameMaster.gameMode.prevGrenade);
+            }
         }
         grenadePrefab = Resources.Load<GameObject>("Prefabs/Equipment/Resources/" + grenadeType);
 

@@ -51,6 +51,14 @@ public class ObjectiveTests {
 		Host.Frames(200);
 		Assert.True(thrown == null);
 		Assert.True(Health(vault) < 850f);
+
+		// The next spawn keeps the grenade type carried before.
+		GameMaster.gameMode.prevGrenade = "smokegrenade";
+		NetworkManager.DestroyObject(p.gameObject);
+		Host.Frame();
+		GameMaster.gameMode.SendMessage("AskForCharacter");
+		Host.Frames(3);
+		Assert.Equal(new[] { "BaseballBat Icon", "Smoke Icon" }, icons.Select(i => i.sprite.name));
 	}
 
 	[Fact]
