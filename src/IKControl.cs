@@ -169,7 +169,7 @@ public class IKControl : MonoBehaviour
         Quaternion rotationBeforeIK = cam.transform.rotation;
         // The aim point is 10 units ahead of the camera.
         aimIK.solver.IKPosition = cam.transform.position + cam.transform.forward * 10;
-        aimIK.solver.IKPositionWeight = 0;
+        aimIK.solver.IKPositionWeight = ikWeight;
         aimIK.solver.Update();
         cam.transform.rotation = rotationBeforeIK;
     }

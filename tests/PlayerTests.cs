@@ -157,6 +157,8 @@ public class PlayerTests {
 		Hold(GameMaster.inv1Key, 1);
 		Host.Frames(3);
 		Assert.Equal("AR447", Me.GetCurrentGun().GetGunName());
+		Transform cam = Me.GetFPSCam().transform, aim = Me.GetCurrentGun().aimTransform;   // the held gun aims where the view does
+		Assert.True(Vector3.Dot(aim.forward, (cam.position + cam.forward * 10 - aim.position).normalized) > 0.9999f);
 	}
 
 	[Fact]
