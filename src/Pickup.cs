@@ -170,9 +170,9 @@ public class Pickup : MonoBehaviour
     {
         Debug.DrawRay(player.GetFPSCam().transform.position, player.GetFPSCam().transform.forward);
         RaycastHit hit;
-        // Claims the pickup only when the camera ray hits; setting objectToGrab hands focus away
-        // from any other pickup.
-        if (Physics.Raycast(player.GetFPSCam().transform.position, player.GetFPSCam().transform.forward, out hit, gameObject.layer))
+        // Claims the pickup only when the camera ray hits something on the pickup's layer; setting
+        // objectToGrab hands focus away from any other pickup.
+        if (Physics.Raycast(player.GetFPSCam().transform.position, player.GetFPSCam().transform.forward, out hit, Mathf.Infinity, 1 << gameObject.layer))
         {
             collisionPlayer = player;
             collisionPlayer.objectToGrab = this.gameObject;

@@ -133,6 +133,7 @@ public class PlayerTests {
 	[Fact]
 	public void J19_PickupPromptPickupSwapDropAndSwitching() {
 		Gun first = Armed("DE601");
+		GameObject.Find("SG251Pickup").layer = 0;   // a pickup on the default layer is found as well
 		Me.transform.position = new Vector3(-4, 0, 1.8f);   // at the SG251 pickup, facing it
 		Host.Frames(2);
 		Assert.Equal((true, "Press [E] to pick up SG251"), (Shown("actionText"), Txt("actionText")));
