@@ -172,8 +172,8 @@ public class EquipmentControl : MonoBehaviour
             prevGamePadState = gamePadState;
             gamePadState = GamePad.GetState(player.playerIndex);
 
-            // Gamepad buttons fire on the release edge (pressed last frame, released now);
-            // keyboard fires on key down.
+            // Gamepad buttons fire on the release edge (pressed last frame, released now), except
+            // that a hold-to-use ability starts on the press edge; keyboard fires on key down.
             if (Input.GetKeyDown(GameMaster.actionKey) || (gamePadState.Buttons.X == ButtonState.Released && prevGamePadState.Buttons.X == ButtonState.Pressed))
             {
                 if (holdingMoneyBag)
@@ -198,12 +198,12 @@ public class EquipmentControl : MonoBehaviour
 
             if (abilities[0].holdButton)
             {
-                if (Input.GetKeyDown(GameMaster.ability1Key) || (gamePadState.Buttons.LeftShoulder == ButtonState.Released && prevGamePadState.Buttons.LeftShoulder == ButtonState.Pressed))
+                if (Input.GetKeyDown(GameMaster.ability1Key) || (gamePadState.Buttons.LeftShoulder == ButtonState.Pressed && prevGamePadState.Buttons.LeftShoulder == ButtonState.Released))
                 {
                     ToggleAbility(0, true);
                 }
 
-                if (Input.GetKeyUp(GameMaster.ability1Key) || (gamePadState.Buttons.LeftShoulder == ButtonState.Pressed && prevGamePadState.Buttons.LeftShoulder == ButtonState.Released))
+                if (Input.GetKeyUp(GameMaster.ability1Key) || (gamePadState.Buttons.LeftShoulder == ButtonState.Released && prevGamePadState.Buttons.LeftShoulder == ButtonState.Pressed))
                 {
                     ToggleAbility(0, false);
                 }
@@ -218,12 +218,12 @@ public class EquipmentControl : MonoBehaviour
 
             if (abilities[1].holdButton)
             {
-                if (Input.GetKeyDown(GameMaster.ability2Key) || (gamePadState.Buttons.RightShoulder  == ButtonState.Released && prevGamePadState.Buttons.RightShoulder == ButtonState.Pressed))
+                if (Input.GetKeyDown(GameMaster.ability2Key) || (gamePadState.Buttons.RightShoulder  == ButtonState.Pressed && prevGamePadState.Buttons.RightShoulder == ButtonState.Released))
                 {
                     ToggleAbility(1, true);
                 }
 
-                if (Input.GetKeyUp(GameMaster.ability2Key) || (gamePadState.Buttons.RightShoulder == ButtonState.Pressed && prevGamePadState.Buttons.RightShoulder == ButtonState.Released))
+                if (Input.GetKeyUp(GameMaster.ability2Key) || (gamePadState.Buttons.RightShoulder == ButtonState.Released && prevGamePadState.Buttons.RightShoulder == ButtonState.Pressed))
                 {
                     ToggleAbility(1, false);
                 }
