@@ -253,7 +253,7 @@ public class InventoryControl : MonoBehaviour
 			// is destroyed here.
 			DropPickup();
 			PhotonNetwork.Destroy(gunInventory[currentGunIndex].gameObject);
-			gunInventory[currentGunIndex] = NetworkManager.CreateObject(GameMaster.GetGunFromArray(newGunType), transform.position, transform.rotation).GetComponent<Gun>();
+			gunInventory[currentGunIndex] = (player.IsBot() ? NetworkManager.CreateSceneObject(GameMaster.GetGunFromArray(newGunType), transform.position, transform.rotation) : NetworkManager.CreateObject(GameMaster.GetGunFromArray(newGunType), transform.position, transform.rotation)).GetComponent<Gun>();
 			if (player.IsBot())
 			{
 				gunInventory[currentGunIndex].RPC_FindBotOwner(GetComponent<AIPlayer>().botID);

@@ -156,6 +156,12 @@ public class ObjectiveTests {
 		Assert.True(carried && mode.IsVaultOpen());
 		Assert.Equal((0, 1), (mode.GetMoneyBagsLeft(), mode.GetCriminalScore()));
 		Assert.True(HudText("criminalWinText").gameObject.activeInHierarchy);
+		// A bot with both slots taken that picks up a gun gets a scene object, as bot guns are.
+		InventoryControl inv = TestGame.Find<AIPlayer>().GetInventory();
+		inv.PickupGun("SG251");
+		Host.Frames(3);
+		inv.PickupGun("AR447");
+		Assert.Equal(0, inv.gunInventory[inv.GetCurrentGunIndex()].GetComponent<PhotonView>().ownerId);
 
 		Host.Frames(300);
 		DestructableObject vault = TestGame.Find<DestructableObject>();
