@@ -136,6 +136,7 @@ public class PlayerTests {
 	[Fact]
 	public void J19_PickupPromptPickupSwapDropAndSwitching() {
 		Gun first = Armed("DE601");
+		GameObject.Find("SG251Pickup").layer = 0;   // a pickup on the default layer is found as well
 		Me.transform.position = new Vector3(-4, 0, 1.8f);   // at the SG251 pickup, facing it
 		Host.Frames(2);
 		Assert.Equal((true, "Press [E] to pick up SG251"), (Shown("actionText"), Txt("actionText")));
@@ -160,6 +161,8 @@ public class PlayerTests {
 		Hold(GameMaster.inv1Key, 1);
 		Host.Frames(3);
 		Assert.Equal("AR447", Me.GetCurrentGun().GetGunName());
+		Transform cam = Me.GetFPSCam().transform, aim = Me.GetCurrentGun().aimTransform;   // the held gun aims where the view does
+		Assert.True(Vector3.Dot(aim.forward, (cam.position + cam.forward * 10 - aim.position).normalized) > 0.9999f);
 	}
 
 	[Fact]
