@@ -378,13 +378,14 @@ public class InventoryControl : MonoBehaviour
 			}
 		}
 
-		// A buffered call can reach a copy whose player has not been set yet, so it is fetched
-		// here.
+		// A buffered call can reach a copy whose player or animator has not been set yet (before
+		// Start), so they are fetched here.
 		if (player == null)
 		{
 			player = GetComponent<Player>();
 			gunHolder = player.GetGunHolder().transform;
 		}
+		if (animator == null) animator = player.GetAnimator();
 		currentGun = gunInventory[index];
 		currentGun.transform.SetParent(gunHolder);
 		currentGun.SetPlayer(player);
