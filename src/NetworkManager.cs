@@ -264,7 +264,7 @@ public class NetworkManager : MonoBehaviour {
     public static void JoinRandomRoom(){
         RoomInfo[] rooms = PhotonNetwork.GetRoomList();
         for (int i = 0; i < rooms.Length; i++) {
-            if ((bool)rooms[i].customProperties["pu"]){
+            if ((bool)rooms[i].customProperties["pu"] && rooms[i].open){
                 PhotonNetwork.JoinRoom(rooms[i].name);
                 return;
             }

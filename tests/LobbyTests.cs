@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 public class LobbyTests {
-	// Other players' rooms: public, private, closed (a game in progress) and one listed without a name.
-	const string Rooms = "p1;Alpha;true;;2;true\np2;Beta;false;secret;1;true\np3;Gamma;true;;3;false\n;Nameless;true;;1;true";
+	// Other players' rooms: closed (a game in progress), public, private and one listed without a name.
+	const string Rooms = "p3;Gamma;true;;3;false\np1;Alpha;true;;2;true\np2;Beta;false;secret;1;true\n;Nameless;true;;1;true";
 
 	// A fresh start, connected online (reaching the Help screen); rooms are read at connect.
 	static MainMenu Connect(string rooms = null) {
@@ -159,6 +159,7 @@ public class LobbyTests {
 		Assert.Equal("Failed to join! Game already in progress!", m.infoText.text);
 		Host.Frames(151);
 		Assert.Equal(("Start", false), (Shown(m), PhotonNetwork.inRoom));
+		// Quick match passes over the closed room listed first.
 		m.OnQuickMatchClick();
 		Host.Frame();
 		Assert.Equal(("Lobby", "Alpha"), (Shown(m), m.serverNameText.text));
