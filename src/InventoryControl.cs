@@ -353,6 +353,7 @@ public class InventoryControl : MonoBehaviour
 		if (NetworkManager.AmOwner(pV) && !player.IsBot())
 		{
 			fpsCam.enabled = true;
+			gunCam.enabled = true;
 			ChangeGunShader();
 		}
 		else if (!NetworkManager.AmOwner(pV))

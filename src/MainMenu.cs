@@ -289,6 +289,8 @@ public class MainMenu : MonoBehaviour
 		ToggleVS();
 		ToggleCC();
         ChangeMasterAudio();
+        ChangeMusicAudio();
+        ChangeVoipAudio();
         ChangeTextureQuality();
         ChangeAimSensitivity();
         ChangeFOV();

@@ -40,7 +40,7 @@ public class MenuTests {
 		m.OnLocalClick();
 		Host.Frames(2);
 		m.aaDropdown.value = 3; m.vsToggle.isOn = false; m.vlToggle.isOn = true; m.aoToggle.isOn = false; m.ccToggle.isOn = false;
-		m.graphicsSlider.value = 2; m.audioSlider.value = 0.7f; m.musicSlider.value = 0.5f; m.voipSlider.value = 0.2f; m.aimSlider.value = 7; m.fovSlider.value = 95;
+		m.graphicsSlider.value = 2; m.audioSlider.value = 0.7f; m.musicSlider.value = 0f; m.voipSlider.value = 0.2f; m.aimSlider.value = 7; m.fovSlider.value = 95;
 		m.resolutionDropdown.value = m.resolutionDropdown.options.FindIndex(o => o.text == "1366x768 @60Hz");
 		Assert.Equal(1920, Screen.width);
 		m.ApplySettings();
@@ -56,7 +56,7 @@ public class MenuTests {
 		Assert.Equal(0, QualitySettings.vSyncCount);
 		Assert.Equal(2, QualitySettings.GetQualityLevel());
 		Assert.True(GameMaster.lightShafts && !GameMaster.ambientOcclusion && !GameMaster.colorCorrection);
-		Assert.Equal((0.7f, 0.5f, 0.2f), (AudioManager.masterVolume, AudioManager.musicVolume, AudioManager.voipVolume));
+		Assert.Equal((0.7f, 0f, 0.2f), (AudioManager.masterVolume, AudioManager.musicVolume, AudioManager.voipVolume));
 		Assert.Equal((7f, 95), (GameMaster.aimSensitivity, GameMaster.fov));
 		Assert.Equal(1366, Screen.width);
 

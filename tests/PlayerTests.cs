@@ -127,6 +127,15 @@ public class PlayerTests {
 		Assert.Equal((340f, 40f), (me.GetHealth(), me.GetArmor()));
 		Assert.Equal(("340", "40", 0.85f, true), (Txt("healthText"), Txt("armorText"), GameObject.Find("healthBar").transform.localScale.x, Shown("bloodStain")));
 		AIPlayer bot = TestGame.Find<AIPlayer>();
+		// A punch counts where it lands, not at the victim's feet as a leg hit.
+		bot.enabled = false;
+		me.transform.position = bot.transform.position - Vector3.forward * 2;
+		me.transform.rotation = Quaternion.identity;
+		Axis("Mouse Y", -5f);   // 10 degrees down, at the chest
+		Host.Frames(2);
+		TestGame.Press(GameMaster.meleeKey);
+		Host.Frames(40);
+		Assert.Equal(50f, bot.GetHealth());
 		Hit(bot, 1000, 4.5f, me);
 		Assert.Equal((100, 1, 0), (Prop("score"), Prop("kills"), Prop("deaths")));
 		Hit(me, 1000, 4.5f, me);
@@ -163,6 +172,16 @@ public class PlayerTests {
 		Assert.Equal("AR447", Me.GetCurrentGun().GetGunName());
 		Transform cam = Me.GetFPSCam().transform, aim = Me.GetCurrentGun().aimTransform;   // the held gun aims where the view does
 		Assert.True(Vector3.Dot(aim.forward, (cam.position + cam.forward * 10 - aim.position).normalized) > 0.9999f);
+		// Swapping away from a scoped sniper while aiming brings the gun camera back.
+		Me.GetInventory().PickupGun("SR501");
+		Host.Frames(5);
+		Input.SetKey(GameMaster.aimKey, true);
+		Host.Frames(20);
+		Hold(GameMaster.quickSwapKey, 1);
+		Host.Frames(5);
+		Input.SetKey(GameMaster.aimKey, false);
+		Host.Frames(15);
+		Assert.Equal(("DE601", true), (Me.GetCurrentGun().GetGunName(), Me.GetGunCam().enabled));
 	}
 
 	[Fact]
