@@ -264,7 +264,7 @@ public class NetworkManager : MonoBehaviour {
     public static void JoinRandomRoom(){
         RoomInfo[] rooms = PhotonNetwork.GetRoomList();
         for (int i = 0; i < rooms.Length; i++) {
-            if ((bool)rooms[i].customProperties["pu"] && rooms[i].open){
+            if ((bool)rooms[i].customProperties["pu"] && rooms[i].open && rooms[i].PlayerCount < rooms[i].MaxPlayers){
                 PhotonNetwork.JoinRoom(rooms[i].name);
                 return;
             }
@@ -408,7 +408,7 @@ public class NetworkManager : MonoBehaviour {
     void OnJoinedLobby(){
         if (isChangingRegion == false) {
             mainMenu.OnConnect();
-            SetupPlayer();
+            if(string.IsNullOrEmpty(PhotonNetwork.player.name)) SetupPlayer();
         } else {
             isChangingRegion = false;
             mainMenu.InvokeServerList(1.0f);

@@ -138,15 +138,12 @@ public class Pickup : MonoBehaviour
             //Check if this pickup is enabled and that we have authority over that player in the network
             if (enabled && (NetworkManager.AmOwner(col.gameObject.GetComponent<Player>().pV)))
             {
-                // Reclaims focus when the player's objectToGrab has moved to another pickup and
-                // back onto this one.
-                if (collisionPlayer != null)
+                // Claims the pickup once the player looks at it, and reclaims focus when the
+                // player's objectToGrab has moved to another pickup and back onto this one.
+                if (!colliding || collisionPlayer.objectToGrab != this.gameObject)
                 {
-                    if (collisionPlayer.objectToGrab != this.gameObject)
-                    {
-                        TurnPlayerCollisionOn(col.gameObject.GetComponent<Player>());
-                        ToggleActionText(true);
-                    }
+                    TurnPlayerCollisionOn(col.gameObject.GetComponent<Player>());
+                    ToggleActionText(true);
                 }
             }
         }

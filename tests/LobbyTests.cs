@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 public class LobbyTests {
-	// Other players' rooms: closed (a game in progress), public, private and one listed without a name.
-	const string Rooms = "p3;Gamma;true;;3;false\np1;Alpha;true;;2;true\np2;Beta;false;secret;1;true\n;Nameless;true;;1;true";
+	// Other players' rooms: closed (a game in progress), full, public, private and one listed without a name.
+	const string Rooms = "p3;Gamma;true;;3;false\np4;Delta;true;;5;true\np1;Alpha;true;;2;true\np2;Beta;false;secret;1;true\n;Nameless;true;;1;true";
 
 	// A fresh start, connected online (reaching the Help screen); rooms are read at connect.
 	static MainMenu Connect(string rooms = null) {
@@ -115,10 +115,12 @@ public class LobbyTests {
 		Server(m, "Alpha (p1)").onClick.Invoke();
 		Host.Frames(2);
 		Assert.Equal(("Join Game", 1), (Child(m.joinGameBtn.transform, 0), m.playerList.transform.childCount));
+		m.usernameInput.text = "Bob";
+		m.ChangeUsername();
 		m.ReturnToMenu();
 		Host.Frames(2);
-		// Back in the lobby, the menu goes on from the Help screen.
-		Assert.Equal(("Help", false, 0), (Shown(m), PhotonNetwork.inRoom, m.playerList.transform.childCount));
+		// Back in the lobby, the menu goes on from the Help screen, and the typed name stays.
+		Assert.Equal(("Help", false, 0, "Bob"), (Shown(m), PhotonNetwork.inRoom, m.playerList.transform.childCount, PhotonNetwork.player.name));
 		// No name or password given, as at a fresh start: a public room with a generated name.
 		NetworkManager.hostRoomName = "roomName";
 		HostRoom(m, "", "");
@@ -159,7 +161,7 @@ public class LobbyTests {
 		Assert.Equal("Failed to join! Game already in progress!", m.infoText.text);
 		Host.Frames(151);
 		Assert.Equal(("Start", false), (Shown(m), PhotonNetwork.inRoom));
-		// Quick match passes over the closed room listed first.
+		// Quick match passes over the closed and the full room listed first.
 		m.OnQuickMatchClick();
 		Host.Frame();
 		Assert.Equal(("Lobby", "Alpha"), (Shown(m), m.serverNameText.text));

@@ -152,7 +152,10 @@ public class PlayerTests {
 		Hold(GameMaster.actionKey, 1);
 		Host.Frames(3);
 		Assert.Equal(("SG251", 6, false), (Me.GetCurrentGun().GetGunName(), Me.GetCurrentGun().GetBulletsLeft(), Shown("actionText")));
-		Me.transform.position = new Vector3(4, 0, 1.8f);   // at the AR447 pickup: both slots taken, the SG251 drops
+		Me.transform.rotation = Quaternion.Euler(0, 180, 0);
+		Me.transform.position = new Vector3(4, 0, 1.8f);   // at the AR447 pickup, facing away and then turning to it: both slots taken, the SG251 drops
+		Host.Frames(2);
+		Me.transform.rotation = Quaternion.identity;
 		Host.Frames(2);
 		Hold(GameMaster.actionKey, 1);
 		Host.Frames(3);
