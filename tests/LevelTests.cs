@@ -18,7 +18,7 @@ public class LevelTests {
 	static string MsgBox() { return GameObject.Find("MsgBox(Clone)").transform.GetChild(1).GetComponent<Text>().text; }
 
 	[Fact]
-	public void J11_F12LoadsOfflineTestLevelThroughLoadSceneWithCriminalSpawned() {
+	public void F12LoadsOfflineTestLevelThroughLoadSceneWithCriminalSpawned() {
 		TestGame.Start();
 		List<string> loaded = new List<string>();
 		Action<UnityEngine.SceneManagement.Scene, LoadSceneMode> log = (s, m) => loaded.Add(s.name);
@@ -36,7 +36,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J12_HeistRoundsFromStartThroughPoliceWinsToGameOver() {
+	public void HeistRoundsFromStartThroughPoliceWinsToGameOver() {
 		TestGame.StartSolo();
 		Assert.Equal(new object[] { "game", 1, 0, 0, 4, 4 }, new[] { "state", "round", "criminalScore", "copScore", "CL", "ML" }.Select(Prop));
 		Assert.Equal(new[] { (-2f, 19f), (-2f, 22f), (2f, 19f), (2f, 22f) },
@@ -85,7 +85,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J13_SpawnsLobbyTeamInSavedCharacterAndJoinInProgressChoosesSide() {
+	public void SpawnsLobbyTeamInSavedCharacterAndJoinInProgressChoosesSide() {
 		Solo(() => {
 			GameMaster.myCustomPoliceCharacter.currentGender = "Female";
 			GameMaster.myCustomPoliceCharacter.currentHead = 2;
@@ -111,7 +111,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J14_HostMigrationChatPauseErrorAndLeave() {
+	public void HostMigrationChatPauseErrorAndLeave() {
 		TestGame.StartSolo();
 		Host.Broadcast("OnMasterClientSwitched", PhotonNetwork.player);
 		Assert.Equal("HOST MIGRATION...", MsgBox());
@@ -156,7 +156,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J15_DeathScreenRagdollCameraThenSpectatorCameras() {
+	public void DeathScreenRagdollCameraThenSpectatorCameras() {
 		TestGame.StartSolo();
 		Player p = GameMaster.myPlayer;
 		p.Hit(1000, p.transform.position, Vector3.forward, false, 0, true);

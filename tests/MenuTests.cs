@@ -11,7 +11,7 @@ public class MenuTests {
 	static Mesh MeshOf(BodyPart p) { return p.GetComponent<SkinnedMeshRenderer>().sharedMesh; }
 
 	[Fact]
-	public void J1_DataFileAndKeysWrittenByApplyAndQuitAndReadOnNextStart() {
+	public void DataFileAndKeysWrittenByApplyAndQuitAndReadOnNextStart() {
 		GameMaster.jumpKey = KeyCode.None;
 		TestGame.Start();
 		Assert.Equal(new[] { "Recession Data File" }, Data());
@@ -34,7 +34,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J2_OptionsSavedInPrefsRestoredOnConnectAndInLevel() {
+	public void OptionsSavedInPrefsRestoredOnConnectAndInLevel() {
 		TestGame.Start();
 		MainMenu m = Menu();
 		m.OnLocalClick();
@@ -84,7 +84,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J3_CharacterEditsActOnModelAndBackSavesThemForNextStart() {
+	public void CharacterEditsActOnModelAndBackSavesThemForNextStart() {
 		TestGame.Start();
 		EditCharacter e = Menu().editCharacter;
 		Menu().OnCharacterClick();
@@ -124,7 +124,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J4_ScreensMessagesQuitRotationAndLinks() {
+	public void ScreensMessagesQuitRotationAndLinks() {
 		TestGame.Start();
 		MainMenu m = Menu();
 		string Shown() { return m.screens.Single(s => s.activeSelf).name; }

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J23-J26: abilities, the vault, money bags and bots, played through the game's own code.</summary>
+/// <summary>Abilities, the vault, money bags and bots, played through the game's own code.</summary>
 public class ObjectiveTests {
 	static T Get<T>(object x, string field) { return (T)x.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(x); }
 	static float Health(DestructableObject v) { return Get<float>(v, "health"); }
@@ -23,7 +23,7 @@ public class ObjectiveTests {
 	}
 
 	[Fact]
-	public void J23_CriminalSwingsTheBatAndThrowsFromTheCamera() {
+	public void CriminalSwingsTheBatAndThrowsFromTheCamera() {
 		TestGame.StartOffline();
 		Player p = GameMaster.myPlayer;
 		Image[] icons = Get<Image[]>(GameMaster.hud, "abilityImages"), bars = Get<Image[]>(GameMaster.hud, "abilityBars");
@@ -62,7 +62,7 @@ public class ObjectiveTests {
 	}
 
 	[Fact]
-	public void J24_PoliceBreakTheVaultAndALateJoinerFindsItBroken() {
+	public void PoliceBreakTheVaultAndALateJoinerFindsItBroken() {
 		TestGame.StartSolo();
 		RemoveBots();
 		Player p = GameMaster.myPlayer;
@@ -91,7 +91,7 @@ public class ObjectiveTests {
 	}
 
 	[Fact]
-	public void J25_CriminalTakesDropsAndDeliversEveryBag() {
+	public void CriminalTakesDropsAndDeliversEveryBag() {
 		TestGame.StartSolo();
 		Text instructions = Get<GameObject>(GameMaster.hud, "criminalInstructionText").GetComponent<Text>();
 		// A bot's pickup is the bot's alone: the police host is shown no robbers' prompt.
@@ -145,7 +145,7 @@ public class ObjectiveTests {
 	}
 
 	[Fact]
-	public void J26_BotsWinARoundThenPoliceShootThemAll() {
+	public void BotsWinARoundThenPoliceShootThemAll() {
 		TestGame.StartSolo();
 		HeistGameMode mode = GameMaster.heistGameMode;
 		bool carried = false;

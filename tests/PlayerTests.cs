@@ -30,7 +30,7 @@ public class PlayerTests {
 	}
 
 	[Fact]
-	public void J16_MovementLookJumpCrouchSprintFootstepsBarrierBoostAndDash() {
+	public void MovementLookJumpCrouchSprintFootstepsBarrierBoostAndDash() {
 		TestGame.StartOffline();
 		Host.Frames(10);
 		Vector3 a = Me.transform.position;
@@ -74,7 +74,7 @@ public class PlayerTests {
 	}
 
 	[Fact]
-	public void J17_AutoHoldsSemiPerPressReloadAimCrosshairAndBulletHoles() {
+	public void AutoHoldsSemiPerPressReloadAimCrosshairAndBulletHoles() {
 		Gun gun = Armed("AR447");
 		Assert.Equal(("30", "30"), (Txt("ammoText"), Txt("magText")));
 		Assert.True(Shown("crosshairImage") && Shown("dotImage"));
@@ -116,7 +116,7 @@ public class PlayerTests {
 	}
 
 	[Fact]
-	public void J18_ArmourHeadshotsLegsHudBarsKillsAndDeath() {
+	public void ArmourHeadshotsLegsHudBarsKillsAndDeath() {
 		TestGame.StartSolo();
 		Player me = Me;
 		Hit(me, 40, 3, me);
@@ -142,7 +142,7 @@ public class PlayerTests {
 	}
 
 	[Fact]
-	public void J19_PickupPromptPickupSwapDropAndSwitching() {
+	public void PickupPromptPickupSwapDropAndSwitching() {
 		Gun first = Armed("DE601");
 		GameObject.Find("SG251Pickup").layer = 0;   // a pickup on the default layer is found as well
 		Me.transform.position = new Vector3(-4, 0, 1.8f);   // at the SG251 pickup, facing it
@@ -187,7 +187,7 @@ public class PlayerTests {
 	}
 
 	[Fact]
-	public void J20_BotNameShowsNearInSightAndHidesAway() {
+	public void BotNameShowsNearInSightAndHidesAway() {
 		TestGame.StartSolo();
 		AIPlayer bot = TestGame.Find<AIPlayer>();
 		NameTrigger tag = bot.GetComponentInChildren<NameTrigger>();
@@ -202,7 +202,7 @@ public class PlayerTests {
 	}
 
 	[Fact]
-	public void J21_AlteredHealthInMemoryShowsErrorAndLeaves() {
+	public void AlteredHealthInMemoryShowsErrorAndLeaves() {
 		TestGame.StartOffline();
 		FieldInfo health = typeof(Player).GetField("health", Any);
 		object boxed = health.GetValue(Me);
@@ -215,7 +215,7 @@ public class PlayerTests {
 	}
 
 	[Fact]
-	public void J22_PlayerGunHolderAndClockWriteAndACopyReadsThem() {
+	public void PlayerGunHolderAndClockWriteAndACopyReadsThem() {
 		TestGame.StartSolo();
 		Hold(GameMaster.crouchKey, 1);
 		Host.Frame();
