@@ -1080,7 +1080,7 @@ public class Gun : MonoBehaviour
                 // in FinishReload.
                 bulletsLeft = 0;
 
-                GameObject mag = (GameObject)Instantiate(magPrefab, magExitPoint.position, magPrefab.transform.rotation);
+                GameObject mag = Instantiate(magPrefab, magExitPoint.position, magPrefab.transform.rotation);
                 mag.GetComponent<Rigidbody>().velocity += player.GetCurrentVelocity();
             }
 

@@ -27,7 +27,7 @@ public class ObjectPool : MonoBehaviour
 
         for (int i=0; i <pooledAmount; i++)
         {
-            GameObject clone = (GameObject)Instantiate(prefab);
+            GameObject clone = Instantiate(prefab);
             clone.SetActive(false);
             pooledObjects.Add(clone);
         }
@@ -41,7 +41,7 @@ public class ObjectPool : MonoBehaviour
             // even when willGrow is false.
             if (pooledObjects[i] == null)
             {
-                GameObject clone = (GameObject)Instantiate(prefab);
+                GameObject clone = Instantiate(prefab);
                 pooledObjects[i] = clone;
                 return clone;
             }
@@ -52,7 +52,7 @@ public class ObjectPool : MonoBehaviour
         }
         if (willGrow)
         {
-            GameObject clone = (GameObject)Instantiate(prefab);
+            GameObject clone = Instantiate(prefab);
             pooledObjects.Add(clone);
             return clone;
         }
