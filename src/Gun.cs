@@ -845,7 +845,7 @@ public class Gun : MonoBehaviour
         if (player.IsInFrontOfPlayer() && player.PlayerInFrontOf() != player && NetworkManager.AmOwner(pV) && !player.IsBot())
         {
             Player rayHitPlayer = player.PlayerInFrontOf();
-            rayHitPlayer.RPC_Hit (damage, transform.position, transform.forward, true, 0, false, player);
+            rayHitPlayer.RPC_Hit (damage, transform.position, transform.forward, true, (int)Player.DeathType.Default, false, player);
             rayHitPlayer.RPC_CreateBlood(transform.position, rayHitPlayer.transform.forward);
         }
 
