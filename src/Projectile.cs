@@ -61,8 +61,8 @@ public class Projectile : MonoBehaviour {
 
 	void Explode() {
 		if (IsMine()) {
-			foreach (string tag in new string[] { "Player", "Destructable" }) {
-				foreach (GameObject target in GameObject.FindGameObjectsWithTag(tag)) {
+			foreach (string targetTag in new string[] { "Player", "Destructable" }) {
+				foreach (GameObject target in GameObject.FindGameObjectsWithTag(targetTag)) {
 					float dist = Vector3.Distance(target.transform.position, transform.position);
 					if (dist > radius) continue;
 					float dmg = damage * (1f - dist / radius);
