@@ -186,7 +186,7 @@ public class Player : MonoBehaviour
         sprinting = false;
         currentCamRotX = 0f;
         lookSensitivity = GameMaster.aimSensitivity / 2f;
-        ((ColorCorrectionCurves)fpsCam.gameObject.GetComponent<ColorCorrectionCurves>()).enabled = GameMaster.colorCorrection;
+        fpsCam.gameObject.GetComponent<ColorCorrectionCurves>().enabled = GameMaster.colorCorrection;
         if (NetworkManager.AmOwner(pV) && !isBot) { OwnerSetup(); }
         else { OtherSetup(); }
     }
@@ -742,10 +742,10 @@ public class Player : MonoBehaviour
         bool bypassArmor = _bypassArmor;
         if (hitPoint.y > headshotPoint.position.y) { damage *= 1.5f; bypassArmor = true; }
         else if (hitPoint.y < torsoPoint.position.y) { damage *= 0.5f; }
-        if ((float)armor > 0 && !bypassArmor) { armor -= damage; }
-        else if((float)armor <= 0 && !bypassArmor) { armor = 0f; if ((float)health > 0) { health -= damage; } }
-        else if ((float)health > 0) { health -= damage; }
-        if (NetworkManager.AmOwner(pV) && (float)health <= 0) { Death(hitDirection); }
+        if (armor > 0 && !bypassArmor) { armor -= damage; }
+        else if(armor <= 0 && !bypassArmor) { armor = 0f; if (health > 0) { health -= damage; } }
+        else if (health > 0) { health -= damage; }
+        if (NetworkManager.AmOwner(pV) && health <= 0) { Death(hitDirection); }
     }
 
     public void RPC_Hit(float damage, Vector3 hitPoint, Vector3 hitDirection, bool blood, int newDeathType, bool _bypassArmor, Player hitPlayer)
