@@ -736,7 +736,7 @@ public class Player : MonoBehaviour
         if (NetworkManager.AmOwner(pV) && !isBot)
         {
             GameMaster.hud.ToggleBloodStain(true);
-            ShakeCamera(RUN_FOOTSTEP_TIMER_CRIMINAL);
+            ShakeCamera(.2f);
         }
         if (blood) { CreateBloodHit(); }
         bool bypassArmor = _bypassArmor;
