@@ -13,7 +13,7 @@ public class Player : MonoBehaviour
     protected bool isAlive = true;
     protected bool playingFootstepSound;
     protected float footstepTimer = 0.5f;
-    protected float currentStance, currentLegLayerWeight, startStance, startLegLayerWeight, animationLerpRate = 10f;
+    protected float targetStance, targetLegLayerWeight, startStance, startLegLayerWeight, animationLerpRate = 10f;
     protected bool crouching, jumped, triggeredJump, triggeredBoost, triggeredSideDash, strafing, lerpCrouch, canBoost, boosted;
     protected float animatorSpeed;
     protected const float WALK_FOOTSTEP_TIMER_CRIMINAL = .4f;
@@ -170,8 +170,8 @@ public class Player : MonoBehaviour
         fpsCamCrouchStartPos = fpsCamStartPos;
         fpsCamCrouchStartPos.y -= 1.5f;
         currentFpsCamPos = fpsCamPos.position;
-        currentStance = 0f;
-        currentLegLayerWeight = 0f;
+        targetStance = 0f;
+        targetLegLayerWeight = 0f;
         rb = GetComponent<Rigidbody>();
         pV = GetComponent<PhotonView>();
         capsuleCol = GetComponent<CapsuleCollider>();
@@ -600,7 +600,7 @@ public class Player : MonoBehaviour
     private void StartCrouchLerping(float endStance, float endLayerWeight, float lerpTime)
     {
         if (lerpCrouch) { lerpCrouch = false; }
-        currentStance = endStance; currentLegLayerWeight = endLayerWeight; timeTakenToLerp = lerpTime;
+        targetStance = endStance; targetLegLayerWeight = endLayerWeight; timeTakenToLerp = lerpTime;
         startStance = animator.GetFloat("crouched");
         startLegLayerWeight = animator.GetLayerWeight(2);
         timeStartedLerping = Time.time;
@@ -611,7 +611,7 @@ public class Player : MonoBehaviour
     {
         float timeSinceStarted = Time.time - timeStartedLerping;
         float percentageComplete = timeSinceStarted / timeTakenToLerp;
-        animator.SetFloat("crouched", Mathf.Lerp(animator.GetFloat("crouched"), currentStance, percentageComplete));//front lerp
+        animator.SetFloat("crouched", Mathf.Lerp(animator.GetFloat("crouched"), targetStance, percentageComplete));//front lerp
         if (!NetworkManager.AmOwner(pV) || isBot) { ChangeCamPos(); }
         if (percentageComplete >= 1f) { lerpCrouch = false; }
     }
