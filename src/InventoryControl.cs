@@ -460,7 +460,7 @@ public class InventoryControl : MonoBehaviour
 			Vector3 pos = transform.position;
 			// The pickup spawns 5 units above the player.
 			pos.y += 5f;
-			GameObject clone = Instantiate(GameMaster.GetPickupFromArray(currentGun.GetGunName()), pos, transform.rotation) as GameObject;
+			GameObject clone = Instantiate(GameMaster.GetPickupFromArray(currentGun.GetGunName()), pos, transform.rotation);
 			clone.GetComponent<Pickup>().bulletsLeft = currentGun.GetBulletsLeft();
 			clone.tag = "DropPickup";
 		}
