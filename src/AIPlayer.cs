@@ -48,9 +48,9 @@ public class AIPlayer : Player {
 		bool bypassArmor = _bypassArmor;
 		if (hitPoint.y > headshotPoint.position.y) { damage *= 1.5f; bypassArmor = true; }
 		else if (hitPoint.y < torsoPoint.position.y) { damage *= 0.5f; }
-		if ((float)armor > 0 && !bypassArmor) { armor -= damage; }
+		if (armor > 0 && !bypassArmor) { armor -= damage; }
 		else { health -= damage; }
-		if (NetworkManager.AmOwner(pV) && (float)health <= 0 && isAlive) { BotDeath(); }
+		if (NetworkManager.AmOwner(pV) && health <= 0 && isAlive) { BotDeath(); }
 	}
 
 	void BotDeath() {
