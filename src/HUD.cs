@@ -295,14 +295,14 @@ public class HUD : MonoBehaviour {
                 // second whatever the duration, so with time 4 the text starts fading at 2 s left
                 // and is fully transparent 1 s later.
                 if (announcementTimer < (maxAnnouncementTime / 2)) {
-                    Color temp = announcementText.color;
-                    Color temp2 = bottomAnnouncementText.color;
+                    Color topColor = announcementText.color;
+                    Color bottomColor = bottomAnnouncementText.color;
 
-                    temp.a -= Time.deltaTime;
-                    temp2.a -= Time.deltaTime;
+                    topColor.a -= Time.deltaTime;
+                    bottomColor.a -= Time.deltaTime;
 
-                    announcementText.color = temp;
-                    bottomAnnouncementText.color = temp2;
+                    announcementText.color = topColor;
+                    bottomAnnouncementText.color = bottomColor;
                 }
 
             } else {
@@ -787,9 +787,9 @@ public class HUD : MonoBehaviour {
 
         // The box is parented to the HUD's parent, not the HUD, so HideHUD does not hide it. The
         // prefab's second child must hold the Text.
-        GameObject temp = Instantiate(msgBoxPrefab, transform.parent);
+        GameObject msgBox = Instantiate(msgBoxPrefab, transform.parent);
 
-        temp.transform.GetChild(1).GetComponent<Text>().text = _text;
+        msgBox.transform.GetChild(1).GetComponent<Text>().text = _text;
     }
 
     public void ShowVOIP(string name) {
