@@ -658,9 +658,9 @@ public class HUD : MonoBehaviour {
             for (int i = 0; i < abilitySprites.Length; i++) {
                 // Sprite names are compared with "Icon" removed and spaces trimmed, so "X Icon"
                 // matches ability "X".
-                string tempName = abilitySprites[i].name.Replace("Icon", string.Empty).Trim();
+                string spriteName = abilitySprites[i].name.Replace("Icon", string.Empty).Trim();
 
-                if (tempName == name) {
+                if (spriteName == name) {
                     abilityImages[index].sprite = abilitySprites[i];
                     abilityImages[index].enabled = true;
                     abilityBars[index].enabled = true;
