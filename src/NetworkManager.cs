@@ -211,7 +211,7 @@ public class NetworkManager : MonoBehaviour {
     }
 
     public static void CreateRoom(string password){
-        int ping = (int)((PhotonNetwork.time - Time.time) * 1000.0 - (double)PhotonNetwork.GetPing());           
+        int ping = (int)((PhotonNetwork.time - Time.time) * 1000.0 - PhotonNetwork.GetPing());           
         if (hostRoomName == "roomName") {
             RoomOptions roomOptions = new RoomOptions() {IsOpen = true, MaxPlayers = 5, CustomRoomProperties = new Hashtable{{"p", ping}}};
             roomOptions.CustomRoomProperties.Add("n", GenerateRandomRoomName());
@@ -555,21 +555,21 @@ public class NetworkManager : MonoBehaviour {
 
     public static GameObject CreateObject(GameObject prefab, Vector3 position, Quaternion rotation){
         if(isOffline)
-            return (GameObject)Instantiate(prefab, position, rotation);
+            return Instantiate(prefab, position, rotation);
         else
             return PhotonNetwork.Instantiate(prefab.name, position, rotation, 0);
     }
 
     public static GameObject CreateObject(GameObject prefab, Vector3 position, Quaternion rotation, object[] data){
         if(isOffline)
-            return (GameObject)Instantiate(prefab, position, rotation);
+            return Instantiate(prefab, position, rotation);
         else
             return PhotonNetwork.Instantiate(prefab.name, position, rotation, 0, data);
     }
 
     public static GameObject CreateSceneObject(GameObject prefab, Vector3 position, Quaternion rotation){
         if(isOffline)
-            return (GameObject)Instantiate(prefab, position, rotation);
+            return Instantiate(prefab, position, rotation);
         else
             return PhotonNetwork.InstantiateSceneObject(prefab.name, position, rotation, 0, null);
     }
