@@ -201,13 +201,11 @@ public class NetworkManager : MonoBehaviour {
     }
 
     private static string GenerateRandomRoomName(){
-        string _roomName = "Server" + Random.Range(0, 10000);
-        return _roomName;
+        return "Server" + Random.Range(0, 10000);
     }
 
     private static string GenerateRandomUsername(){
-        string _name = "Player" + Random.Range(0, 101);
-        return _name;
+        return "Player" + Random.Range(0, 101);
     }
 
     public static void CreateRoom(string password){
@@ -364,7 +362,6 @@ public class NetworkManager : MonoBehaviour {
                 cop = PhotonNetwork.playerList[rand + 1];
             }
         }
-        PhotonView pV = GetComponent<PhotonView>();
         RPC_SetTeamForPlayer("Police", cop);
         for (int i = 0; i < total; i++){
             if(PhotonNetwork.playerList[i] != cop)
@@ -441,7 +438,7 @@ public class NetworkManager : MonoBehaviour {
     [PunRPC]
     private void DropPrefab(string prefab, Vector3 pos, Quaternion rot){
         if(pV.isMine){
-            GameObject o = PhotonNetwork.InstantiateSceneObject(prefab, pos, rot, 0, null);
+            PhotonNetwork.InstantiateSceneObject(prefab, pos, rot, 0, null);
         }
     }
 
