@@ -268,7 +268,7 @@ public class MainMenu : MonoBehaviour
 
     void SetupOptions()
     {
-		aaDropdown.value = Convert.ToInt32(PlayerPrefs.GetInt("aa", 1));
+		aaDropdown.value = PlayerPrefs.GetInt("aa", 1);
 		aaDropdown.RefreshShownValue();
 		aoToggle.isOn = Convert.ToBoolean(PlayerPrefs.GetInt("ao", 1));
         vsToggle.isOn = Convert.ToBoolean(PlayerPrefs.GetInt("vs", 1));
@@ -838,7 +838,7 @@ public class MainMenu : MonoBehaviour
     public void ToggleAA()
     {
 		GameMaster.ToggleAntiAliasing(aaDropdown.value);
-		PlayerPrefs.SetInt("aa", Convert.ToInt32(aaDropdown.value));
+		PlayerPrefs.SetInt("aa", aaDropdown.value);
     }
 
     public void ToggleAO()

@@ -32,7 +32,7 @@ public class Options : MonoBehaviour
     {
         // Missing keys fall back to defaults: AA index 1, AO, vsync and colour correction on,
         // light shafts off.
-        aaDropdown.value = Convert.ToInt32(PlayerPrefs.GetInt("aa", 1));
+        aaDropdown.value = PlayerPrefs.GetInt("aa", 1);
         aaDropdown.RefreshShownValue();
         // Booleans are saved as 0/1 ints; any nonzero value loads as on.
         aoToggle.isOn = Convert.ToBoolean(PlayerPrefs.GetInt("ao", 1));
@@ -83,7 +83,7 @@ public class Options : MonoBehaviour
     public void ToggleAA()
     {
         GameMaster.ToggleAntiAliasing(aaDropdown.value);
-        PlayerPrefs.SetInt("aa", Convert.ToInt32(aaDropdown.value));
+        PlayerPrefs.SetInt("aa", aaDropdown.value);
     }
     //Toggle Ambient Occlusion
     public void ToggleAO()
