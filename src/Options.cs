@@ -118,11 +118,10 @@ public class Options : MonoBehaviour
     {
         // Example: "1920x1080 @60Hz" splits on 'x' into "1920" and "1080 @60Hz", then on '@' into
         // "1080 "; int.Parse accepts the trailing space.
-        string splitter = resolutionDropdown.captionText.text;
-        string[] source = splitter.Split('x');
-        string[] _data = source[1].Split('@');
-        int width = int.Parse(source[0]);
-        int height = int.Parse(_data[0]);
+        string[] parts = resolutionDropdown.captionText.text.Split('x');
+        string[] heightParts = parts[1].Split('@');
+        int width = int.Parse(parts[0]);
+        int height = int.Parse(heightParts[0]);
         Debug.Log("New Resolution: " + width + "x" + height);
         // Only remembered here; nothing changes on screen until ApplySettings.
         newWidth = width;
