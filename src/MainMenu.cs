@@ -125,11 +125,11 @@ public class MainMenu : MonoBehaviour
             switch (dataFile[i])
             {
                 case "RESOLUTION":
-                    string[] splitter = dataFile[i + 1].Split('x');
-                    string[] res = splitter[1].Split('@');
+                    string[] parts = dataFile[i + 1].Split('x');
+                    string[] heightParts = parts[1].Split('@');
 
-                    int width = int.Parse(splitter[0]);
-                    int height = int.Parse(res[0]);
+                    int width = int.Parse(parts[0]);
+                    int height = int.Parse(heightParts[0]);
                     Screen.SetResolution(width, height, Screen.fullScreen);
                     break;
                 case "FORWARDKEY":
@@ -880,10 +880,10 @@ public class MainMenu : MonoBehaviour
 
     public void ChangeResolution()
     {
-        string[] splitter = resolutionDropdown.captionText.text.Split('x');
-        string[] res = splitter[1].Split('@');
-        int x = int.Parse(splitter[0]);
-        int y = int.Parse(res[0]);
+        string[] parts = resolutionDropdown.captionText.text.Split('x');
+        string[] heightParts = parts[1].Split('@');
+        int x = int.Parse(parts[0]);
+        int y = int.Parse(heightParts[0]);
 
         Debug.Log("New Resolution: " + x + "x" + y);
 
