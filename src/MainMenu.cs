@@ -404,7 +404,7 @@ public class MainMenu : MonoBehaviour
 
     public void SwitchScreens(string newScreen, bool modelEnabled)
     {
-        int rando = UnityEngine.Random.Range(0, 2);
+        int modelChoice = UnityEngine.Random.Range(0, 2);
         if (modelEnabled)
         {
             if (customCharacterButton)
@@ -412,7 +412,7 @@ public class MainMenu : MonoBehaviour
                 customCharacterButton.SetActive(true);
             }
             canvas.renderMode = RenderMode.ScreenSpaceCamera;
-            if (rando == 0)
+            if (modelChoice == 0)
             {
                 criminalModel.SetActive(false);
                 copModel.SetActive(modelEnabled);
@@ -650,8 +650,7 @@ public class MainMenu : MonoBehaviour
 
         ChangeRegion(regionLabel.text);
 
-		Transform tempDropdown = regionDropdown.transform.FindChild("Dropdown List");
-		Destroy(tempDropdown.gameObject);
+		Destroy(regionDropdown.transform.FindChild("Dropdown List").gameObject);
 	}
 
 	public void SetDataCenterPingText(string _text)
