@@ -156,15 +156,15 @@ public class CustomModel : MonoBehaviour {
 	Texture2D ReplaceColorOnTexture(Texture2D _tex, Color32 colorToReplace, Color32 newColor){
 		Texture2D newTex = new Texture2D(_tex.width, _tex.height);
 		newTex.SetPixels(_tex.GetPixels());
-		Color[] tmp = _tex.GetPixels();
+		Color[] pixels = _tex.GetPixels();
 		
-		for(int i = 0; i < tmp.Length; i++){
-			if (tmp[i] == colorToReplace){
-				tmp[i] = newColor;
+		for(int i = 0; i < pixels.Length; i++){
+			if (pixels[i] == colorToReplace){
+				pixels[i] = newColor;
 			}
 		}
 		
-		newTex.SetPixels(tmp);
+		newTex.SetPixels(pixels);
 		newTex.Apply();
     
 		return newTex;
