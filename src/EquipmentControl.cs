@@ -786,7 +786,7 @@ public class EquipmentControl : MonoBehaviour
                     // side is a bot. Blood is requested on every client that runs this check.
                     if (NetworkManager.AmOwner(enemy.pV) || enemy.IsBot() || player.IsBot())
                     {
-                        enemy.RPC_Hit(damage, hit.point, transform.forward, true, 0, false, player);
+                        enemy.RPC_Hit(damage, hit.point, transform.forward, true, (int)Player.DeathType.Default, false, player);
                     }
                     enemy.RPC_CreateBlood(hit);
                 }
