@@ -157,8 +157,7 @@ public class Pickup : MonoBehaviour
             if (NetworkManager.AmOwner(col.gameObject.GetComponent<Player>().pV))
             {
                 ToggleActionText(false);
-                // collisionPlayer is kept after exit, so OnTriggerStay can reclaim focus on the
-                // next overlap.
+                // Cleared on exit, so OnTriggerStay claims the pickup again on the next overlap.
                 colliding = false;
             }
         }
