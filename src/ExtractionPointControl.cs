@@ -8,6 +8,8 @@ public class ExtractionPointControl : MonoBehaviour {
 				InteractableObject moneyBag = col.gameObject.GetComponent<InteractableObject>();
 				
 				if (moneyBag != null) {
+					// A counted bag can't be taken again before it is gone at the end of the frame.
+					moneyBag.enabled = false;
 					// Bot deliveries earn no score but still lower the bag count.
 					if (!moneyBag.collisionPlayer.IsBot()) {
 						moneyBag.collisionPlayer.RPC_AddScore(moneyBag.ownerPlayer, 200);

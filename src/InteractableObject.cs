@@ -56,9 +56,10 @@ public class InteractableObject : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The player (or bot) carries the bag from now on.
+	/// The player (or bot) carries the bag from now on, unless the extraction point has counted it.
 	/// </summary>
 	public void Take(Player player) {
+		if (!enabled) { return; }
 		collisionPlayer = player;
 		player.GetEquipment().RPC_ToggleMoneyBag(true);
 		if (!NetworkManager.isOffline) { NetworkManager.UpdateRoomProperties(uniqueKey, true); }

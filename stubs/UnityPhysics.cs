@@ -121,8 +121,8 @@ namespace UnityEngine {
 			Vector3 t = r.velocity - Axis(k, vn);
 			r.velocity = t * System.Math.Max(0f, 1f - 0.6f * share * Mathf.Abs(vn) / t.magnitude) + Axis(k, vn * (1f - share));
 		}
-		/// <summary>Called by Host.Frame after the FixedUpdate messages: moves rigidbodies, sends collision and trigger messages.</summary>
-		internal static void Simulate(float deltaTime) {
+		/// <summary>Called by Host.Frame after the FixedUpdate messages (and by tests, as Unity allows): moves rigidbodies, sends collision and trigger messages.</summary>
+		public static void Simulate(float deltaTime) {
 			foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) if (r.gameObject.activeInHierarchy) r.Step(deltaTime);
 			List<Collider> cols = Live();
 			int n = cols.Count;

@@ -101,8 +101,15 @@ public class ObjectiveTests {
 		Assert.True(bot.GetEquipment().IsHoldingMoneyBag() && instructions.text != "Drop off the moneybags");
 		bot.GetEquipment().DropMoneyBag();
 		Host.Frames(2);
-		RemoveBots();
+		// The bot's bag is counted at the extraction point and gone by the frame's end: the bot in reach can't take it again to count it twice.
 		HeistGameMode mode = GameMaster.heistGameMode;
+		GameObject dropped = GameObject.FindGameObjectsWithTag("MoneyBag").Single(b => b.GetComponent<InteractableObject>().collisionPlayer == bot);
+		bot.transform.position = dropped.transform.position = mode.GetExtractionPoint().position;
+		Physics.Simulate(Time.fixedDeltaTime);
+		dropped.GetComponent<InteractableObject>().Take(bot);
+		Host.Frames(3);
+		Assert.Equal(3, mode.GetMoneyBagsLeft());
+		RemoveBots();
 		NetworkManager.DestroyObject(GameMaster.myPlayer.gameObject);
 		Host.Frame();
 		mode.ChooseTeam("Criminals");
@@ -110,15 +117,15 @@ public class ObjectiveTests {
 		Player p = GameMaster.myPlayer;
 		EquipmentControl e = p.GetEquipment();
 		Assert.Equal(Player.PlayerType.Criminal, p.GetPlayerType());
-		for (int left = 3; left >= 0; left--) {
+		for (int left = 2; left >= 0; left--) {
 			GameObject bag = GameObject.FindGameObjectsWithTag("MoneyBag")[0];
-			for (int take = 0; take < (left == 3 ? 2 : 1); take++) {
+			for (int take = 0; take < (left == 2 ? 2 : 1); take++) {
 				p.transform.position = bag.transform.position;
 				Host.Frames(2);
 				TestGame.Press(KeyCode.E);
 				Assert.True(e.IsHoldingMoneyBag() && bag == null);
 				Assert.Equal("Drop off the moneybags", instructions.text);
-				if (take == 1 || left < 3) break;
+				if (take == 1 || left < 2) break;
 				// The first bag is dropped on the way: it falls from above the player and knows who dropped it.
 				p.transform.position = new Vector3(0, 1, 5);
 				Host.Frames(2);
@@ -137,7 +144,7 @@ public class ObjectiveTests {
 			TestGame.Press(KeyCode.E);
 			Host.Frames(2);
 			Assert.Equal(left, mode.GetMoneyBagsLeft());
-			Assert.Equal(200 * (4 - left), (int)NetworkManager.GetPlayerProperty("score"));
+			Assert.Equal(200 * (3 - left), (int)NetworkManager.GetPlayerProperty("score"));
 			if (left > 0) Assert.Equal(("MONEYBAG RETRIEVED!\n", left + " MONEYBAGS LEFT!\n"), (HudText("announcementText").text, HudText("bottomAnnouncementText").text));
 		}
 		Assert.Equal(1, mode.GetCriminalScore());
